@@ -1,0 +1,475 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Drives the main menu: panel switching, car locking and buying, paint selection and unlocking,
+/// and the hand-off into a race or the multiplayer dashboard.
+/// </summary>
+public class MenuController : SingletonBehaviour<MenuController>
+{
+	public GameObject panelIntro;
+
+	public GameObject panelCars;
+
+	public GameObject panelShop;
+
+	public GameObject panelOptions;
+
+	public GameObject panelModes;
+
+	public GameObject panelAdNotAvailable;
+
+	public GameObject panelBuyCar;
+
+	public GameObject panelMoreGames;
+
+	public MenuCamera menuCamera;
+
+	public Transform paints;
+
+	[SerializeField]
+	public CarsSetup[] cars;
+
+	public UILabel cashLabel;
+
+	public UILabel buttonPlayLabel;
+
+	public GameObject lockCar;
+
+	public UILabel carCostLabel;
+
+	public UILabel carBuyNameLabel;
+
+	public UILabel carBuyMultiplierLabel;
+
+	private GameObject currentPanel;
+
+	public int[] carPaints;
+
+	private List<Transform> paintsMenu = new List<Transform>();
+
+	private List<UISprite> paintLocksSprites = new List<UISprite>();
+
+	private int[][] unlockedPaints;
+
+	private bool multiplayerGame;
+
+	private void Awake()
+	{
+		Time.timeScale = 1f;
+		// Persisted paint index per car, read with -1 as the default and 8 entries; -1 means no
+		// paint chosen yet, and indexing by car later assumes cars.Length is at most 8.
+		carPaints = PlayerPrefsX.GetIntArray("Paints", -1, 8);
+		unlockedPaints = new int[cars.Length][];
+		for (int i = 0; i < cars.Length; i++)
+		{
+			unlockedPaints[i] = PlayerPrefsX.GetIntArray("UnlockedPaintsCar" + i, 0, 8);
+		}
+		for (int j = 0; j < unlockedPaints.Length; j++)
+		{
+			// The first three paints of every car are always unlocked, whatever was saved.
+			for (int k = 0; k < 3; k++)
+			{
+				unlockedPaints[j][k] = 1;
+			}
+		}
+		bool flag = false;
+		for (int l = 0; l < cars.Length; l++)
+		{
+			// A car with no saved paint gets one of the three free paints at random, and the
+			// choice is saved once after the loop so it stays fixed across launches.
+			if (carPaints[l] == -1)
+			{
+				int num = UnityEngine.Random.Range(0, 3);
+				cars[l].car.FindChild("Body").renderer.material = cars[l].materials[num];
+				cars[l].materialIdx = num;
+				flag = true;
+			}
+			else
+			{
+				cars[l].car.FindChild("Body").renderer.material = cars[l].materials[carPaints[l]];
+				cars[l].materialIdx = carPaints[l];
+			}
+		}
+		if (flag)
+		{
+			SavePaints();
+		}
+		foreach (Transform paint in paints)
+		{
+			paintLocksSprites.Add(paint.FindChild("lock").GetComponent<UISprite>());
+		}
+		// Lock sprites are sorted by their parent's name so index i lines up with paintsMenu index
+		// i and with the paint index stored per car.
+		paintLocksSprites.Sort((UISprite x, UISprite y) => string.Compare(x.transform.parent.name, y.transform.parent.name));
+		for (int m = 0; m < cars.Length; m++)
+		{
+			cars[m].isLocked = SingletonBehaviour<GameSettings>.instance.carsLocked[m];
+		}
+		// The first car is always playable, regardless of the saved lock state.
+		cars[0].isLocked = false;
+		foreach (Transform paint2 in paints)
+		{
+			paintsMenu.Add(paint2);
+		}
+		// Sorted by name, the same key as paintLocksSprites, so a clicked paint's list index is
+		// its material index.
+		paintsMenu.Sort((Transform x, Transform y) => string.Compare(x.gameObject.name, y.gameObject.name));
+		DisableAllPanels();
+	}
+
+	private void Start()
+	{
+		GoogleAnalytics.Client.SendScreenHit("Main");
+		panelIntro.SetActive(value: true);
+		cashLabel.text = SingletonBehaviour<GameSettings>.instance.cash.ToString();
+		currentPanel = panelIntro;
+		HideLock();
+		AdsController.instance.ShowAd(AdsController.main_menu);
+		AdsController.instance.ShowBanner(AdsController.main_menu_banner);
+	}
+
+	private void DisableAllPanels()
+	{
+		panelIntro.SetActive(value: false);
+		panelCars.SetActive(value: false);
+		panelShop.SetActive(value: false);
+		panelOptions.SetActive(value: false);
+		panelModes.SetActive(value: false);
+		panelAdNotAvailable.SetActive(value: false);
+		panelBuyCar.SetActive(value: false);
+	}
+
+	public void Play()
+	{
+		GoogleAnalytics.Client.SendEventHit("Buttons", "MainPlay", string.Empty, -1);
+		StartCoroutine(OnPlay());
+	}
+
+	/// <summary>
+	/// Fades out, swaps panels while the screen is white, then fades back in; the 0.3 s wait hides
+	/// the panel change behind the fade.
+	/// </summary>
+	private IEnumerator OnPlay()
+	{
+		CameraFade.StartAlphaFade(Color.white, inout: false, 0.5f, 0f);
+		panelIntro.SetActive(value: false);
+		yield return new WaitForSeconds(0.3f);
+		// Multiplayer skips mode selection and is always played in normal mode.
+		if (multiplayerGame)
+		{
+			SingletonBehaviour<GameSettings>.instance.selectedMode = GameSettings.GameModes.normal;
+			buttonPlayLabel.text = "Start Tournament";
+			panelCars.SetActive(value: true);
+		}
+		else
+		{
+			buttonPlayLabel.text = "PLAY";
+			panelModes.SetActive(value: true);
+		}
+		// currentPanel is set to panelCars on both branches, so shop and options return to car
+		// selection even when the modes panel was showing.
+		currentPanel = panelCars;
+		menuCamera.intro = false;
+		menuCamera.SaveIntroPosition();
+		menuCamera.SetRelativePosition(SingletonBehaviour<GameSettings>.instance.selectedCar, instantChange: true);
+		CameraFade.StartAlphaFade(Color.white, inout: true, 0.5f, 0f);
+	}
+
+	public void SelectMultiplayer()
+	{
+		GoogleAnalytics.Client.SendScreenHit("CarSelect");
+		GoogleAnalytics.Client.SendEventHit("Buttons", "Multyplayer Clicked", string.Empty, -1);
+		multiplayerGame = true;
+		Play();
+	}
+
+	public void Intro()
+	{
+		GoogleAnalytics.Client.SendScreenHit("Main");
+		if (multiplayerGame)
+		{
+			multiplayerGame = false;
+		}
+		StartCoroutine(OnIntro());
+		AdsController.instance.ShowAd(AdsController.main_menu);
+		AdsController.instance.ShowBanner(AdsController.main_menu_banner);
+	}
+
+	private IEnumerator OnIntro()
+	{
+		CameraFade.StartAlphaFade(Color.white, inout: false, 0.5f, 0f);
+		panelCars.SetActive(value: false);
+		yield return new WaitForSeconds(0.3f);
+		panelIntro.SetActive(value: true);
+		currentPanel = panelIntro;
+		menuCamera.SwitchToIntro();
+		CameraFade.StartAlphaFade(Color.white, inout: true, 0.5f, 0f);
+	}
+
+	public void ChooseCars()
+	{
+		GoogleAnalytics.Client.SendScreenHit("CarSelect");
+		panelModes.SetActive(value: false);
+		panelCars.SetActive(value: true);
+	}
+
+	public void UnlockCar()
+	{
+		cars[SingletonBehaviour<GameSettings>.instance.selectedCar].isLocked = false;
+		SingletonBehaviour<GameSettings>.instance.UnlockCar();
+		CloseBuyCar();
+	}
+
+	public void VideoNotAvailable()
+	{
+		panelBuyCar.SetActive(value: false);
+		panelCars.SetActive(value: false);
+		panelAdNotAvailable.SetActive(value: true);
+	}
+
+	public void CloseVideoNotAvailable()
+	{
+		panelAdNotAvailable.SetActive(value: false);
+		// paintToUnlock is -1 when the video was for a car, so the buy-car panel is restored;
+		// otherwise the paint request is cleared and car selection returns.
+		if (SingletonBehaviour<VideoAdsController>.instance.paintToUnlock == -1)
+		{
+			panelBuyCar.SetActive(value: true);
+			return;
+		}
+		panelCars.SetActive(value: true);
+		SingletonBehaviour<VideoAdsController>.instance.paintToUnlock = -1;
+	}
+
+	public void ShowLock()
+	{
+		lockCar.SetActive(value: true);
+		buttonPlayLabel.transform.parent.gameObject.SetActive(value: false);
+	}
+
+	public void HideLock()
+	{
+		lockCar.SetActive(value: false);
+		buttonPlayLabel.transform.parent.gameObject.SetActive(value: true);
+	}
+
+	public void OpenBuyCar()
+	{
+		panelCars.SetActive(value: false);
+		carCostLabel.text = "Buy for " + cars[SingletonBehaviour<GameSettings>.instance.selectedCar].cost;
+		carCostLabel.color = ((SingletonBehaviour<GameSettings>.instance.cash < cars[SingletonBehaviour<GameSettings>.instance.selectedCar].cost) ? Color.gray : Color.white);
+		carBuyNameLabel.text = cars[SingletonBehaviour<GameSettings>.instance.selectedCar].name;
+		carBuyMultiplierLabel.text = "Multiplier x" + cars[SingletonBehaviour<GameSettings>.instance.selectedCar].multiplier;
+		panelBuyCar.SetActive(value: true);
+	}
+
+	public void CloseBuyCar()
+	{
+		panelBuyCar.SetActive(value: false);
+		if (cars[SingletonBehaviour<GameSettings>.instance.selectedCar].isLocked)
+		{
+			ShowLock();
+		}
+		else
+		{
+			HideLock();
+		}
+		panelCars.SetActive(value: true);
+	}
+
+	public void UnlockCarCash()
+	{
+		// Does nothing when cash is short; the cost label is already greyed in that case by
+		// OpenBuyCar.
+		if (SingletonBehaviour<GameSettings>.instance.cash >= cars[SingletonBehaviour<GameSettings>.instance.selectedCar].cost)
+		{
+			SingletonBehaviour<GameSettings>.instance.AddCash(-cars[SingletonBehaviour<GameSettings>.instance.selectedCar].cost);
+			cashLabel.text = SingletonBehaviour<GameSettings>.instance.cash.ToString();
+			UnlockCar();
+		}
+	}
+
+	public void UnlockCarAd()
+	{
+		SingletonBehaviour<VideoAdsController>.instance.ShowVideoAd();
+	}
+
+	public void StartGame()
+	{
+		GoogleAnalytics.Client.SendEventHit("Buttons", "PlayGame", string.Empty, -1);
+		// Locked cars cannot start a race; the chosen car's materials, paint and multiplier are
+		// copied into GameSettings before the scene changes.
+		if (!cars[SingletonBehaviour<GameSettings>.instance.selectedCar].isLocked)
+		{
+			SingletonBehaviour<GameSettings>.instance.materials = cars[SingletonBehaviour<GameSettings>.instance.selectedCar].materials;
+			SingletonBehaviour<GameSettings>.instance.selectedMaterial = cars[SingletonBehaviour<GameSettings>.instance.selectedCar].materialIdx;
+			SingletonBehaviour<GameSettings>.instance.pointMultiplier = cars[SingletonBehaviour<GameSettings>.instance.selectedCar].multiplier;
+			if (multiplayerGame)
+			{
+				Debug.Log("NEXTPEER: LaunchDashboard");
+				Nextpeer.LaunchDashboard();
+			}
+			else
+			{
+				Application.LoadLevel(2);
+			}
+		}
+	}
+
+	public void OpenShop()
+	{
+		GoogleAnalytics.Client.SendEventHit("Buttons", "Store", string.Empty, -1);
+		currentPanel.SetActive(value: false);
+		panelShop.SetActive(value: true);
+	}
+
+	public void BackFromShop()
+	{
+		panelShop.SetActive(value: false);
+		currentPanel.SetActive(value: true);
+	}
+
+	public void EnterOptions()
+	{
+		GoogleAnalytics.Client.SendEventHit("Buttons", "Settings", string.Empty, -1);
+		currentPanel.SetActive(value: false);
+		panelOptions.SetActive(value: true);
+	}
+
+	public void LeaveOptions()
+	{
+		currentPanel.SetActive(value: true);
+		panelOptions.SetActive(value: false);
+	}
+
+	private void SavePaints()
+	{
+		for (int i = 0; i < cars.Length; i++)
+		{
+			carPaints[i] = cars[i].materialIdx;
+		}
+		PlayerPrefsX.SetIntArray("Paints", carPaints);
+	}
+
+	public void PreparePaints()
+	{
+		for (int i = 0; i < unlockedPaints[SingletonBehaviour<GameSettings>.instance.selectedCar].Length; i++)
+		{
+			// Once the player has accepted the review offer, every paint shows as unlocked for
+			// every car.
+			if (unlockedPaints[SingletonBehaviour<GameSettings>.instance.selectedCar][i] == 1 || PlayerPrefs.GetInt("Reviewed") == 1)
+			{
+				paintLocksSprites[i].enabled = false;
+			}
+			else
+			{
+				paintLocksSprites[i].enabled = true;
+			}
+		}
+	}
+
+	public void UnlockPaint(int paintIdx)
+	{
+		unlockedPaints[SingletonBehaviour<GameSettings>.instance.selectedCar][paintIdx] = 1;
+		PlayerPrefsX.SetIntArray("UnlockedPaintsCar" + SingletonBehaviour<GameSettings>.instance.selectedCar, unlockedPaints[SingletonBehaviour<GameSettings>.instance.selectedCar]);
+		PreparePaints();
+	}
+
+	public void ChangeColor()
+	{
+		// The review offer is shown at most once: AskedForReviewed is set before the dialog, so
+		// either answer suppresses it later.
+		if (PlayerPrefs.GetInt("Reviewed") == 0 && PlayerPrefs.GetInt("AskedForReviewed", 0) == 0)
+		{
+			PlayerPrefs.SetInt("AskedForReviewed", 1);
+			GoogleAnalytics.Client.SendEventHit("Buttons", "ReviewPopup", string.Empty, -1);
+			DialogManager.Instance.SetLabel("Sure! Nice game!", "No, Thanks!", "CLOSE");
+			DialogManager.Instance.ShowSelectDialog("Get Free Car Paint", "Hi, My name is Alex and I develop the game. Please help my game and review it. In return I will unlock all the colours for you!", delegate(bool result)
+			{
+				if (result)
+				{
+					GoogleAnalytics.Client.SendEventHit("Buttons", "ReviewPopupYes", string.Empty, -1);
+					Application.OpenURL("https://play.google.com/store/apps/details?id=com.zaltario.trafficgetaway");
+					PlayerPrefs.SetInt("Reviewed", 1);
+					PreparePaints();
+					DoChangeColor();
+				}
+				else
+				{
+					GoogleAnalytics.Client.SendEventHit("Buttons", "ReviewPopupNo", string.Empty, -1);
+					DoChangeColor();
+				}
+			});
+		}
+		else
+		{
+			DoChangeColor();
+		}
+	}
+
+	/// <summary>
+	/// The clicked paint is found from UICamera.selectedObject, so this must run from a paint
+	/// button's click.
+	/// </summary>
+	private void DoChangeColor()
+	{
+		GoogleAnalytics.Client.SendEventHit("Buttons", "ColorButton", string.Empty, -1);
+		GameObject gameObject = UICamera.selectedObject;
+		int num = paintsMenu.IndexOf(gameObject.transform);
+		if (unlockedPaints[SingletonBehaviour<GameSettings>.instance.selectedCar][num] == 1 || PlayerPrefs.GetInt("Reviewed") == 1)
+		{
+			cars[SingletonBehaviour<GameSettings>.instance.selectedCar].materialIdx = num;
+			cars[SingletonBehaviour<GameSettings>.instance.selectedCar].car.FindChild("Body").renderer.material = cars[SingletonBehaviour<GameSettings>.instance.selectedCar].materials[num];
+			SavePaints();
+		}
+		else
+		{
+			// A locked paint is offered for a video ad; VideoAdsController keeps the paint index
+			// until the result is handled.
+			SingletonBehaviour<VideoAdsController>.instance.paintToUnlock = num;
+			SingletonBehaviour<VideoAdsController>.instance.ShowVideoAd();
+		}
+	}
+
+	public void EnterModes()
+	{
+		panelCars.SetActive(value: false);
+		panelModes.SetActive(value: true);
+	}
+
+	public void LeaveModes()
+	{
+		GoogleAnalytics.Client.SendEventHit("Buttons", "Leave Modes", string.Empty, -1);
+		GoogleAnalytics.Client.SendScreenHit("Main");
+		panelModes.SetActive(value: false);
+		Intro();
+	}
+
+	public void MoreGames()
+	{
+		GoogleAnalytics.Client.SendEventHit("Buttons", "MoreGames", string.Empty, -1);
+		Application.OpenURL("http://weltenex.com/more-apps/index.php?id=android");
+	}
+
+	public void CloseMoreGames()
+	{
+		panelMoreGames.SetActive(value: false);
+	}
+
+	public void RestorePurchases()
+	{
+		SingletonBehaviour<ShopController>.instance.RestorePurchases();
+	}
+
+	public void WatchReplays()
+	{
+		GoogleAnalytics.Client.SendEventHit("Buttons", "Watch Replays", string.Empty, -1);
+		if (Everyplay.IsSupported())
+		{
+			Everyplay.Show();
+		}
+	}
+}
