@@ -195,7 +195,7 @@ public class CarBehaviour : MonoBehaviour {
       this.dead = true;
       SingletonBehaviour<GameManager>.instance.GameOver(this.fuel <= 0
           ? GameManager.GameOverCause.fuel
-          : GameManager.GameOverCause.police);
+          : GameManager.GameOverCause.busted);
     }
     // Nitro widens the field of view by 30%; the camera eases toward it at rate 2 per second.
     this.desiredFOV = this.nitroLeft > 0 ? this.defaultFOV * 1.3f : this.defaultFOV;

@@ -110,8 +110,7 @@ public class InGameMenu : SingletonBehaviour<InGameMenu> {
 
 	/// <summary>
 	/// Weights: police 500, vehicles and pedestrians 200, limbs 10, plus whole seconds of game
-	/// time. extraScore appears twice, so jumps count double here. Example: 1 police, 2 cars, 1
-	/// jump, 30 s, multiplier 2 gives (20+500+400+30+20)*2 = 1940.
+	/// time. Example: 1 police, 2 cars, 1 jump, 30 s, multiplier 2 gives (20+500+400+30)*2 = 1900.
 	/// </summary>
 	public float totalScore{
 		get{
@@ -121,8 +120,7 @@ public class InGameMenu : SingletonBehaviour<InGameMenu> {
 			playerScore.pedestrinasKilled * 200 +
 
 			playerScore.limbsDetached * 10 +
-			(int)GameManager.instance.gameTime +
-			playerScore.extraScore) * multip;
+			(int)GameManager.instance.gameTime) * multip;
 		}
 	}
 
@@ -292,6 +290,12 @@ public class InGameMenu : SingletonBehaviour<InGameMenu> {
         {
             Time.timeScale = 0f;
             DisableAllPanels();
+            // The run's coins are banked once, however often the summary is asked for.
+            if (!gameOver)
+            {
+                GameSettings.instance.AddCash(GameManager.instance.coins);
+            }
+            totalCash.text = GameSettings.instance.cash.ToString();
             gameOver = true;
             PrepareScoreView(scores[1]);
             panelSummary.SetActive(true);

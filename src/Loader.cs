@@ -10,5 +10,6 @@ public class Loader : MonoBehaviour {
     }
 
 	void Start () {
+		Application.LoadLevel(1);
     }
 }

@@ -174,7 +174,7 @@ public class MenuController : SingletonBehaviour<MenuController>
 		currentPanel = panelCars;
 		menuCamera.intro = false;
 		menuCamera.SaveIntroPosition();
-		menuCamera.SetRelativePosition(SingletonBehaviour<GameSettings>.instance.selectedCar, instantChange: true);
+		menuCamera.SetRelativePosition(SingletonBehaviour<GameSettings>.instance.selectedCar, instantly: true);
 		CameraFade.StartAlphaFade(Color.white, inout: true, 0.5f, 0f);
 	}
 

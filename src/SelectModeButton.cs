@@ -20,7 +20,7 @@ public class SelectModeButton : MonoBehaviour {
             {
                
                 GameSettings.instance.selectedMode = mode;
-                if (mode == GameSettings.GameModes.modeNormal)
+                if (mode == GameSettings.GameModes.normal)
                 {
                      
                     GoogleAnalytics.Client.SendEventHit("Buttons", "Normal", string.Empty, -1);
@@ -34,7 +34,7 @@ public class SelectModeButton : MonoBehaviour {
                 PluginsConfiguration.ShopItems? nullableProduct;
 
                 nullableProduct = null;
-                // A locked mode without a case here, such as modeNormal, leaves nullableProduct
+                // A locked mode without a case here, such as normal, leaves nullableProduct
                 // null. No dialog or purchase event is then sent.
                 switch (mode)
                 {

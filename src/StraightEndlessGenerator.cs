@@ -154,7 +154,7 @@ public class StraightEndlessGenerator : MonoBehaviour {
                 Vector2? rampCoordinates = null;
                 // No ramps on the first pieces, so the start of the road stays clear.
                 if (generateRamps && currentNode > 2) {
-                    RampGenerator.instance.GenerateRamp(newGenerationGameObject.transform, segment.size, out rampCoordinates);
+                    RampGenerator.instance.GenerateRamp(newGenerationGameObject.transform, segment.size, ref rampCoordinates);
                 }
                 if (generateCollectables) {
                     // The ramp position, or null when no ramp was made, goes to the pickup
