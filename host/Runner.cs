@@ -41,11 +41,14 @@ public static class Runner
 
     public static void Frames(int count)
     {
-        for (int i = 0; i < count; i++)
-        {
-            Engine.Frame(1f / FramesPerSecond);
-            ShowLevel();
-        }
+        for (int i = 0; i < count; i++) Frame(null);
+    }
+
+    /// <summary>One frame, with what the UI delivers in it.</summary>
+    private static void Frame(Action ui)
+    {
+        Engine.Frame(1f / FramesPerSecond, ui);
+        ShowLevel();
     }
 
     public static void Wait(float seconds) { Frames((int)Math.Round(seconds * FramesPerSecond)); }
@@ -76,13 +79,15 @@ public static class Runner
     {
         GameObject go = Find(name);
         if (go == null || !go.activeInHierarchy) return "no object " + name + " on the screen";
-        UICamera.selectedObject = go;
-        if (Receiver(go, "OnPress") != null)
+        Frame(delegate
         {
-            go.SendMessage("OnPress", true);
-            go.SendMessage("OnPress", false);
-        }
-        Frames(1);
+            UICamera.selectedObject = go;
+            if (Receiver(go, "OnPress") != null)
+            {
+                go.SendMessage("OnPress", true);
+                go.SendMessage("OnPress", false);
+            }
+        });
         return null;
     }
 
@@ -101,8 +106,7 @@ public static class Runner
             Type type = ps[0].ParameterType;
             value = type.IsEnum ? Enum.Parse(type, argument) : Convert.ChangeType(argument, type, CultureInfo.InvariantCulture);
         }
-        go.SendMessage(method, value);
-        Frames(1);
+        Frame(delegate { go.SendMessage(method, value); });
         return null;
     }
 
@@ -132,9 +136,9 @@ public static class Runner
 
     public static string Answer(bool yes)
     {
-        if (!DialogManager.Answer(yes)) return "no dialog is open";
-        Frames(1);
-        return null;
+        bool open = true;
+        Frame(delegate { open = DialogManager.Answer(yes); });
+        return open ? null : "no dialog is open";
     }
 
     private static string Number(float f) { return f.ToString("0.00", CultureInfo.InvariantCulture); }

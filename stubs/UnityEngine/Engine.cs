@@ -27,8 +27,11 @@ namespace UnityEngine
         /// <summary>Loads the level at once: what Application.LoadLevel does at the end of a frame.</summary>
         public static void LoadLevel(int index) { World.LoadNow(index); }
 
-        /// <summary>Runs one frame of the given length in seconds.</summary>
-        public static void Frame(float seconds) { World.Frame(seconds); }
+        /// <summary>
+        /// Runs one frame of the given length in seconds; what the UI delivers this frame (a press,
+        /// a button) runs after the scripts' Update.
+        /// </summary>
+        public static void Frame(float seconds, Action ui = null) { World.Frame(seconds, ui); }
 
         /// <summary>A GameObject kept out of the scene: no messages, no physics; its copies are live.</summary>
         public static GameObject CreatePrefab(string name)
@@ -285,9 +288,9 @@ namespace UnityEngine
 
         /// <summary>
         /// One frame: the fixed steps that fit (FixedUpdate, then physics), Start where due, Update,
-        /// coroutines, LateUpdate, then the frame's destroys and a pending level load.
+        /// the UI's events, coroutines, LateUpdate, then the frame's destroys and a pending level load.
         /// </summary>
-        internal static void Frame(float seconds)
+        internal static void Frame(float seconds, Action ui)
         {
             frame++;
             Time.realtime += seconds;
@@ -306,6 +309,7 @@ namespace UnityEngine
             Time.time += Time.deltaTime;
             RunStarts();
             Broadcast("Update");
+            if (ui != null) ui();
             RunRoutines();
             Broadcast("LateUpdate");
             FlushDestroys();
