@@ -159,7 +159,8 @@ public static class Levels
         Sprite("LockIcon", lockCar.transform);
         GameObject playButton = Make("PlayButton", select);
         UILabel playLabel = Label("PlayLabel", playButton.transform, "PLAY");
-        GameObject paints = Make("Paints", cars.transform, false);
+        GameObject paints = Panel("Paints", cars.transform);
+        paints.SetActive(false);
         for (int i = 0; i < 8; i++)
         {
             GameObject paint = Make("Paint" + i, paints.transform);

@@ -9,18 +9,20 @@ public static class GnatMisc {
 
     public static int NextExcluding (this System.Random rand, int maxValue, int excluding) {
         int value = random.Next(maxValue - 1);
-        if (value == excluding) {
+        if (value >= excluding) {
             value ++;
         }
         return value;
     }
 
     public static int NextExcluding (this System.Random rand, int maxValue, System.Collections.Generic.IEnumerable<int> excluding) {
-        // The draw range shrinks by the number of excluded values. Each hit on an excluded value
-        // steps the result up by one.
+        // The draw range shrinks by the number of excluded values. Each excluded value at or below
+        // the result, in rising order, steps it up by one.
         int value = random.Next(maxValue - excluding.Count());
-        while (excluding.Contains(value)) {
-            value ++;
+        foreach (int skipped in excluding.OrderBy(e => e)) {
+            if (value >= skipped) {
+                value ++;
+            }
         }
         return value;
     }

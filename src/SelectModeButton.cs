@@ -65,7 +65,7 @@ public class SelectModeButton : MonoBehaviour {
                     string messagePopDialog = GetMessageForProduct();
                     DialogManager.Instance.SetLabel("Yes, Sure!", "No, Thanks!", "CLOSE");
                     DialogManager.Instance.ShowSelectDialog(titlePopDialog, messagePopDialog, delegate (bool result) {
-                        BuyProduct();
+                        if (result) BuyProduct();
                     }); 
 
                     // This event is sent after the dialog opens, on top of the per-mode event

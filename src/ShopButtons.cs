@@ -15,7 +15,7 @@ public class ShopButtons : MonoBehaviour {
             string titlePopDialog = GetTittleForProduct();
             string messagePopDialog = GetMessageForProduct();
             DialogManager.Instance.SetLabel("Yes, Sure!", "No, Thanks!", "CLOSE");
-            DialogManager.Instance.ShowSelectDialog(titlePopDialog, messagePopDialog, delegate (bool result) {BuyProduct();});
+            DialogManager.Instance.ShowSelectDialog(titlePopDialog, messagePopDialog, delegate (bool result) {if (result) BuyProduct();});
 
             // Logged on every press, whether or not the player goes on to buy.
             GoogleAnalytics.Client.SendEventHit("Buttons", "InApp-" + product.ToString(), string.Empty, -1);
