@@ -236,6 +236,8 @@ public static class Levels
         controller.carBuyNameLabel = Label("CarBuyName", buyCar.transform);
         controller.carBuyMultiplierLabel = Label("CarBuyMultiplier", buyCar.transform);
 
+        Make("AppstoreTestScene").AddComponent<AppstoreTestScene>();
+
         CarPaintManager paintManager = Make("CarPaintManager").AddComponent<CarPaintManager>();
         paintManager.stuffToDisable = new[] { select.gameObject };
         paintManager.paints = paints;
