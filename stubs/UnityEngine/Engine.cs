@@ -83,7 +83,7 @@ namespace UnityEngine
             Time.Reset();
             Screen.SetResolution(1920, 1080, true);
             Screen.sleepTimeout = 0;
-            Camera.materialsMade.Clear();
+            Material.made.Clear();
             PlayerPrefs.Reload();
         }
     }

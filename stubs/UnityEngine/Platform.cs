@@ -99,7 +99,7 @@ namespace UnityEngine
         public static Object[] FindObjectsOfTypeAll(Type type)
         {
             List<Object> found = new List<Object>();
-            foreach (Material m in Camera.materialsMade) if (type.IsInstanceOfType(m)) found.Add(m);
+            foreach (Material m in Material.made) if (type.IsInstanceOfType(m)) found.Add(m);
             foreach (Component c in World.components) if (type.IsInstanceOfType(c) && !c.destroyed) found.Add(c);
             Array result = Array.CreateInstance(type, found.Count);
             for (int i = 0; i < found.Count; i++) result.SetValue(found[i], i);

@@ -7,8 +7,6 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        internal static readonly List<Material> materialsMade = new List<Material>();
-
         public float fieldOfView = 60f;
 
         public float aspect { get { return (float)Screen.width / Screen.height; } }
@@ -34,6 +32,9 @@ namespace UnityEngine
 
     public class Material : Object
     {
+        /// <summary>Every material made, for Resources.FindObjectsOfTypeAll.</summary>
+        internal static readonly List<Material> made = new List<Material>();
+
         public Shader shader;
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
@@ -41,7 +42,7 @@ namespace UnityEngine
         {
             this.shader = shader;
             name = shader.name;
-            Camera.materialsMade.Add(this);
+            made.Add(this);
         }
 
         public void SetVector(string propertyName, Vector4 vector) { values[propertyName] = vector; }
