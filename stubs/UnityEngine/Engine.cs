@@ -182,8 +182,6 @@ namespace UnityEngine
             return found;
         }
 
-        internal static bool Has(Component c, string name) { return Find(c.GetType(), name) != null; }
-
         /// <summary>Calls a script's method by name, private ones too; false when it has none.</summary>
         internal static bool Send(Component c, string name, object value)
         {
@@ -259,7 +257,7 @@ namespace UnityEngine
         {
             foreach (Component c in components.ToArray())
             {
-                if (c is MonoBehaviour mb && mb.started && Live(mb) && Has(mb, message)) Send(mb, message, null);
+                if (c is MonoBehaviour mb && mb.started && Live(mb)) Send(mb, message, null);
             }
         }
 
@@ -321,6 +319,11 @@ namespace UnityEngine
             Object[] list = pendingDestroy.ToArray();
             pendingDestroy.Clear();
             foreach (Object o in list) DestroyNow(o);
+            Compact();
+        }
+
+        private static void Compact()
+        {
             gameObjects.RemoveAll(g => g.destroyed);
             components.RemoveAll(c => c.destroyed);
         }
@@ -352,8 +355,7 @@ namespace UnityEngine
             {
                 if (go.transform.parent == null && !go.keep) DestroyNow(go);
             }
-            gameObjects.RemoveAll(g => g.destroyed);
-            components.RemoveAll(c => c.destroyed);
+            Compact();
             wakeList = new List<Component>();
             try
             {

@@ -3,6 +3,7 @@
 // pushes anything back.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -188,9 +189,8 @@ namespace UnityEngine
                     began.Add(contact);
                 }
             }
-            List<Contact> ended = new List<Contact>();
-            foreach (KeyValuePair<long, Contact> pair in contacts) if (!now.Contains(pair.Key)) ended.Add(pair.Value);
-            foreach (Contact c in ended) contacts.Remove(Key(c));
+            List<KeyValuePair<long, Contact>> ended = contacts.Where(pair => !now.Contains(pair.Key)).ToList();
+            foreach (KeyValuePair<long, Contact> pair in ended) contacts.Remove(pair.Key);
             foreach (Contact c in began)
             {
                 if (c.trigger)
@@ -204,17 +204,12 @@ namespace UnityEngine
                     Tell(c.b, "OnCollisionEnter", Hit(c.b, c.a));
                 }
             }
-            foreach (Contact c in ended)
+            foreach (Contact c in ended.Select(pair => pair.Value))
             {
                 if (!c.trigger) continue;
                 Tell(c.a, "OnTriggerExit", c.b);
                 Tell(c.b, "OnTriggerExit", c.a);
             }
-        }
-
-        private static long Key(Contact c)
-        {
-            return c.a.id < c.b.id ? (long)c.a.id << 32 | (uint)c.b.id : (long)c.b.id << 32 | (uint)c.a.id;
         }
 
         private static void Tell(Collider to, string message, object about)
