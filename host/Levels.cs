@@ -243,10 +243,16 @@ public static class Levels
         paintManager.paints = paints;
     }
 
-    private static StraightEndlessGenerator.Segment[] RoadPieces()
+    /// <summary>
+    /// The road pieces; in a race each carries a vehicle of the road's traffic, mid-piece in a lane
+    /// other than the player's starting one, so it comes and goes with its piece; on the obstacle
+    /// layer, so the police steer round it and a respawn clears it.
+    /// </summary>
+    private static StraightEndlessGenerator.Segment[] RoadPieces(bool traffic = false)
     {
         string[] pieces = { "RoadStraight", "RoadTown", "RoadBridge" };
         string[] shaders = { "Custom/Curved lightmapped", "Custom/bend lm spec", "Custom/bend unlit" };
+        int[] trafficLanes = { 0, 3, 1 };
         StraightEndlessGenerator.Segment[] segments = new StraightEndlessGenerator.Segment[pieces.Length];
         for (int i = 0; i < pieces.Length; i++)
         {
@@ -254,6 +260,17 @@ public static class Levels
             Mesh("Asphalt", piece.transform, Paint(pieces[i] + "Asphalt", shaders[i]));
             Collider ground = Box(piece, new Vector3(12, 1, 100), -0.5f);
             ground.center = new Vector3(0, -0.5f, 50);
+            if (traffic)
+            {
+                GameObject car = Make("TrafficCar", piece.transform);
+                car.tag = "Mob";
+                car.layer = Obstacles;
+                car.transform.localPosition = new Vector3(StraightEndlessGenerator.TrackX(trafficLanes[i]), 0, 50);
+                Body(car);
+                Box(car, new Vector3(1.8f, 1.2f, 4f), 0.6f);
+                Mesh("Body", car.transform, Paint("Traffic"));
+                car.AddComponent<MobBehaviour>();
+            }
             segments[i] = new StraightEndlessGenerator.Segment(piece, 100);
         }
         return segments;
@@ -503,6 +520,6 @@ public static class Levels
         // The road comes after the generators that fill it, so they are awake when it lays the first pieces.
         StraightEndlessGenerator road = Make("Road").AddComponent<StraightEndlessGenerator>();
         road.isStartingGenerator = true;
-        road.segmentPrefabList = RoadPieces();
+        road.segmentPrefabList = RoadPieces(traffic: true);
     }
 }

@@ -179,7 +179,8 @@ public static class Runner
                 + ", speed " + Number(p.speed) + ", fuel " + Number(p.fuel) + ", nitro " + Number(p.nitroLeft) + ", magnet " + Number(p.magnetLeft)
                 + ", busted " + Number(p.bustedProgress) + ", dead " + (p.dead ? "yes" : "no") + (game.blinking ? ", blinking" : ""));
             s.AppendLine("race: coins " + game.coins + " (x" + game.coinMultiplayer + "), score " + InGameMenu.instance.totalScore + ", police " + PoliceManager.instance.activePolice.Count
-                + ", road ahead to z " + Number(StraightEndlessGenerator.currentNodePosition) + ", curve " + Number(CurvatureManager.instance.offset.x));
+                + ", road ahead to z " + Number(StraightEndlessGenerator.currentNodePosition) + ", curve " + Number(CurvatureManager.instance.offset.x)
+                + ", engine sound " + (AudioSingleton.instance.EngineSound.isPlaying ? "playing" : "stopped") + " at volume " + AudioSingleton.instance.EngineSound.volume);
         }
         return s.ToString().TrimEnd();
     }

@@ -18,10 +18,7 @@ public class AudioSingleton : SingletonBehaviour<AudioSingleton> {
 	/// Engine and nitro share one source, and volume works as on/off.
 	/// </summary>
 	public void PlayEngineSound() {
-	    // With SFX muted the volume is left unchanged.
-	    if (!SingletonBehaviour<GameSettings>.instance.muteSFX) {
-	      EngineSound.volume = 1f;
-      }
+	    EngineSound.volume = SingletonBehaviour<GameSettings>.instance.muteSFX ? 0f : 1f;
 	}
 	
 	public void StopEngineSound() {

@@ -148,7 +148,8 @@ public class CarBehaviour : MonoBehaviour {
   }
 
   private void Update() {
-    if (dead) return;
+    // Nothing changes while the race is frozen (pause, tutorial, continue panel).
+    if (dead || Time.timeScale == 0f) return;
     // Distance grows 10 units per second of play, independent of actual speed.
     SingletonBehaviour<GameManager>.instance.distance += Time.deltaTime * 10;
 
@@ -165,8 +166,8 @@ public class CarBehaviour : MonoBehaviour {
       }
     }
     // One police car alongside fills the meter at 0.005 * uberBustedMultiplier per frame, two at
-    // twice that; with none it drains 0.01 per frame. These are per frame, not per second, so the
-    // rate depends on frame rate.
+    // twice that; with none it drains 0.01 per frame. These are per frame of play, not per
+    // second, so the rate depends on frame rate.
     if (rightPoliceSensor.isPolice || leftPoliceSensor.isPolice) {
       if (rightPoliceSensor.isPolice && leftPoliceSensor.isPolice) {
         this.bustedMultiplier = 2 * SingletonBehaviour<GameManager>.instance.uberBustedMultiplier;
@@ -187,7 +188,7 @@ public class CarBehaviour : MonoBehaviour {
         bustedProgress = 0.0f;
       }
     }
-    // Fuel drains a fixed amount per frame, not scaled by deltaTime.
+    // Fuel drains a fixed amount per frame of play, not scaled by deltaTime.
     this.fuel -= 0.00045f;
     // Fuel takes precedence as the reported cause when both run out in the same frame. dead is set
     // first so Update stops running afterwards.

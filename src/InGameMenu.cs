@@ -229,7 +229,7 @@ public class InGameMenu : SingletonBehaviour<InGameMenu> {
 	}
 
 	public void PasserbyHitInfo(){
-		int toNotate = 100 * multip;
+		int toNotate = 200 * multip;
 		infoLabel.text = "Pedestrian Down!\n+" + toNotate;
 		// Adds 1 to 3 limbs, since Random.Range with int bounds excludes the upper bound.
 		playerScore.limbsDetached += Random.Range(1, 4);

@@ -169,9 +169,8 @@ public class MenuController : SingletonBehaviour<MenuController>
 			buttonPlayLabel.text = "PLAY";
 			panelModes.SetActive(value: true);
 		}
-		// currentPanel is set to panelCars on both branches, so shop and options return to car
-		// selection even when the modes panel was showing.
-		currentPanel = panelCars;
+		// currentPanel is the panel on screen, which shop and options hide and show again.
+		currentPanel = multiplayerGame ? panelCars : panelModes;
 		menuCamera.intro = false;
 		menuCamera.SaveIntroPosition();
 		menuCamera.SetRelativePosition(SingletonBehaviour<GameSettings>.instance.selectedCar, instantly: true);
@@ -214,6 +213,7 @@ public class MenuController : SingletonBehaviour<MenuController>
 		GoogleAnalytics.Client.SendScreenHit("CarSelect");
 		panelModes.SetActive(value: false);
 		panelCars.SetActive(value: true);
+		currentPanel = panelCars;
 	}
 
 	public void UnlockCar()
@@ -438,6 +438,7 @@ public class MenuController : SingletonBehaviour<MenuController>
 	{
 		panelCars.SetActive(value: false);
 		panelModes.SetActive(value: true);
+		currentPanel = panelModes;
 	}
 
 	public void LeaveModes()

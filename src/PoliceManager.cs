@@ -56,12 +56,12 @@ public class PoliceManager : SingletonBehaviour<PoliceManager>
 
     private IEnumerator Spawner()
     {
-        while (!GameManager.instance.playerCarBehaviour.dead)
+        while (true)
         {
             // Waits 3 to 6 seconds between attempts and adds a car only while fewer than maxPolice
-            // are active.
+            // are active and the player is alive, so the chase goes on after a respawn.
             yield return new WaitForSeconds(Random.Range(3f, 6f));
-            if (activePolice.Count < maxPolice)
+            if (activePolice.Count < maxPolice && !GameManager.instance.playerCarBehaviour.dead)
             {
                 SpawnPolice(false);
             }

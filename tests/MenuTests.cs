@@ -17,6 +17,8 @@ public class MenuTests : GameTest
 
     private static bool Locked(string paint) { return Runner.Find(paint).transform.FindChild("lock").GetComponent<UISprite>().enabled; }
 
+    private static string Panels() { return string.Join(", ", Levels.panels.Where(p => p.activeInHierarchy).Select(p => p.name)); }
+
     private static bool Logged(string line) { return Engine.log.Any(l => l.Contains(line)); }
 
     /// <summary>The camera's place in front of a car, as MenuCamera sets it.</summary>
@@ -251,6 +253,20 @@ public class MenuTests : GameTest
         Ok(Runner.Call("MenuController", "BackFromShop"));
         Assert.True(Shown("Intro"));
         Assert.False(Shown("Shop"));
+        // From the modes panel, then from the cars panel, each shown alone and back.
+        Ok(Runner.Call("MenuController", "Play"));
+        Runner.Wait(0.5f);
+        foreach (string from in new[] { "Modes", "Cars" })
+        {
+            if (from == "Cars") Ok(Runner.Tap("ModeNormal"));
+            Ok(Runner.Call("MenuController", "OpenShop"));
+            Assert.Equal("Shop", Panels());
+            Ok(Runner.Call("MenuController", "BackFromShop"));
+            Ok(Runner.Call("MenuController", "EnterOptions"));
+            Assert.Equal("Options", Panels());
+            Ok(Runner.Call("MenuController", "LeaveOptions"));
+            Assert.Equal(from, Panels());
+        }
     }
 
     [Fact]
@@ -274,6 +290,10 @@ public class MenuTests : GameTest
         Ok(Runner.Call("MenuController", "LeaveOptions"));
         Assert.True(Shown("Intro"));
         Assert.False(Shown("Options"));
+        Race();
+        Runner.Wait(2);
+        Assert.True(AudioSingleton.instance.EngineSound.isPlaying);
+        Assert.Equal(0f, AudioSingleton.instance.EngineSound.volume);
     }
 
     [Fact]

@@ -21,18 +21,15 @@ public class RaceTests : GameTest
         return police;
     }
 
-    /// <summary>A road vehicle, pacing the player when moving.</summary>
+    /// <summary>The road's traffic car that a road piece carries.</summary>
+    private static GameObject TrafficCar(StraightEndlessGenerator.Segment piece) { return piece.gameObject.transform.FindChild("TrafficCar").gameObject; }
+
+    /// <summary>A copy of the road's traffic car, pacing the player when moving.</summary>
     private static GameObject Mob(int lanes, float dz, bool moving)
     {
-        GameObject mob = new GameObject("Mob") { tag = "Mob" };
-        mob.transform.position = new Vector3(Lane(lanes), 0, Player.transform.position.z + dz);
-        Rigidbody body = mob.AddComponent<Rigidbody>();
-        body.useGravity = false;
-        body.velocity = new Vector3(0, 0, moving ? Player.speed : 0);
-        Collider box = mob.AddComponent<Collider>();
-        box.size = new Vector3(1.8f, 1.2f, 4f);
-        box.center = new Vector3(0, 0.6f, 0);
-        mob.AddComponent<MobBehaviour>();
+        GameObject mob = Put(TrafficCar(Runner.Find("Road").GetComponent<StraightEndlessGenerator>().segmentPrefabList[0]), lanes, dz);
+        mob.SetActive(true);
+        mob.rigidbody.velocity = new Vector3(0, 0, moving ? Player.speed : 0);
         return mob;
     }
 
@@ -51,11 +48,12 @@ public class RaceTests : GameTest
         if (Shown("Tutorial")) Ok(Runner.Call("InGameMenu", "CloseTutorial"));
     }
 
-    /// <summary>The police wrecked and kept away, no more road content, nothing ahead; steering free.</summary>
+    /// <summary>The police wrecked and kept away, no more road content or traffic, nothing ahead; steering free.</summary>
     private static void Clear(bool police = true)
     {
         StraightEndlessGenerator road = Runner.Find("Road").GetComponent<StraightEndlessGenerator>();
         road.generateBarricades = road.generateCollectables = road.generateObstacles = road.generatePasserby = road.generateRamps = false;
+        foreach (StraightEndlessGenerator.Segment piece in road.segmentPrefabList) TrafficCar(piece).SetActive(false);
         if (police)
         {
             PoliceManager.instance.maxPolice = 0;
@@ -63,7 +61,7 @@ public class RaceTests : GameTest
         }
         foreach (GameObject go in Engine.SceneObjects())
         {
-            if (go.tag == "PoliceBaricade" || go.tag == "Fence" || go.tag == "Passerby" || go.tag == "Ramp"
+            if (go.tag == "PoliceBaricade" || go.tag == "Mob" || go.tag == "Fence" || go.tag == "Passerby" || go.tag == "Ramp"
                 || go.GetComponent<CollectableBehaviour>() != null || go.GetComponent<ObstacleBehaviour>() != null) Object.Destroy(go);
         }
         Runner.Wait(1.5f);
@@ -248,6 +246,7 @@ public class RaceTests : GameTest
         GameObject fence = Put(BarricadeGenerator.instance.fencePrefab[0], 0, 30);
         Runner.Wait(1.5f);
         Assert.Equal(1, menu.playerScore.pedestrinasKilled);
+        Assert.Equal("Pedestrian Down!\n+200", Label("InfoLabel"));
         Assert.True(walker.GetComponent<PasserbyBehaviour>().particle.gameObject.activeSelf);
         Assert.True(crate.transform.GetChild(0).rigidbody.velocity.magnitude > 0);
         Assert.Equal(-0.3f, fence.transform.position.y);
@@ -258,6 +257,12 @@ public class RaceTests : GameTest
         Assert.True(police.GetComponent<PoliceBehaviour>().dead);
         Assert.Equal("Police Down!\n+500", Label("InfoLabel"));
         Assert.True(Player.sparksPrefabRight.particleSystem.isPlaying);
+        Assert.False(Player.dead);
+        GameObject mob = Mob(-1, 0, true);
+        Runner.Swipe("left");
+        Runner.Wait(0.5f);
+        Assert.True(mob.GetComponent<MobBehaviour>().killed);
+        Assert.Equal("Vehicle Wracked!\n+200", Label("InfoLabel"));
         Assert.False(Player.dead);
         Police(0, 4.5f);
         Runner.Wait(2.5f);
@@ -305,6 +310,12 @@ public class RaceTests : GameTest
         Assert.True(Shown("NoAds") && Player.dead);
         Ok(Runner.Call("InGameMenu", "CloseVideoNotAvailable"));
         Assert.True(Shown("Continue"));
+        // After the continues, the police come again.
+        AdColony.noVideo = false;
+        Ok(Runner.Call("InGameMenu", "watchAD"));
+        PoliceManager.instance.maxPolice = 3;
+        Runner.Wait(6);
+        Assert.NotEmpty(PoliceManager.instance.activePolice);
     }
 
     [Fact]
@@ -361,12 +372,14 @@ public class RaceTests : GameTest
     {
         Calm();
         Put(RampGenerator.instance.rampPrefab, 0, 10);
+        GameObject police = Police(1, 0);
         Runner.Wait(2);
         Ok(Runner.Call("InGameMenu", "Pause"));
-        float z = Player.transform.position.z;
-        Runner.Wait(1);
+        float z = Player.transform.position.z, fuel = Player.fuel, busted = Player.bustedProgress;
+        Runner.Wait(40);
         Assert.Equal(0f, Time.timeScale);
-        Assert.Equal(z, Player.transform.position.z);
+        Assert.Equal((z, fuel, busted), (Player.transform.position.z, Player.fuel, Player.bustedProgress));
+        Assert.True(busted > 0 && !Player.dead);
         Assert.True(Shown("Pause") && !Shown("Game"));
         Assert.Equal("00:03", Label("PauseScoreTime"));
         Assert.Equal("20", Label("PauseScoreExtra"));
@@ -377,7 +390,9 @@ public class RaceTests : GameTest
         Ok(Runner.Call("InGameMenu", "CloseHelps"));
         Ok(Runner.Call("InGameMenu", "Resume"));
         Runner.Wait(0.5f);
-        Assert.True(Player.transform.position.z > z + 10);
+        Assert.True(Player.transform.position.z > z + 10 && Player.fuel < fuel);
+        Assert.Equal(1f, AudioSingleton.instance.EngineSound.volume);
+        police.GetComponent<PoliceBehaviour>().Die();
         Assert.True(Shown("Game") && !Shown("Pause") && !Shown("Help2"));
         Assert.False(Everyplay.IsPaused());
         Crash();
@@ -503,18 +518,12 @@ public class RaceTests : GameTest
     }
 
     [Fact]
-    public void SideHitsWreckAndHeadOnHitsKillUnlessOnNitro()
+    public void HeadOnHitsWreckOnNitroAndKillWithoutIt()
     {
         Calm();
         InGameMenu menu = InGameMenu.instance;
-        GameObject mob = Mob(1, 0, true);
-        Runner.Swipe("right");
-        Runner.Wait(0.5f);
-        Assert.True(mob.GetComponent<MobBehaviour>().killed);
-        Assert.Equal("Vehicle Wracked!\n+200", Label("InfoLabel"));
-        Assert.False(Player.dead);
         Player.UseNitro();
-        mob = Mob(0, 10, false);
+        GameObject mob = Mob(0, 10, false);
         Runner.Wait(0.5f);
         PoliceBehaviour police = Police(0, 4.5f).GetComponent<PoliceBehaviour>();
         Runner.Wait(0.5f);
@@ -522,7 +531,7 @@ public class RaceTests : GameTest
         Runner.Wait(0.5f);
         Assert.True(mob.GetComponent<MobBehaviour>().killed && police.dead);
         Assert.Equal(-0.5f, barricade.transform.position.y);
-        Assert.Equal((2, 1), (menu.playerScore.vehiclesWrecked, menu.playerScore.policeWrecked));
+        Assert.Equal((1, 1), (menu.playerScore.vehiclesWrecked, menu.playerScore.policeWrecked));
         Assert.False(Player.dead);
         Runner.Wait(3);
         Mob(0, 10, false);
