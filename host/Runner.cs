@@ -143,13 +143,16 @@ public static class Runner
 
     private static string Number(float f) { return f.ToString("0.00", CultureInfo.InvariantCulture); }
 
+    /// <summary>The level's panels on screen, by name.</summary>
+    public static string Panels() { return string.Join(", ", Levels.panels.Where(p => p != null && p.activeInHierarchy).Select(p => p.name)); }
+
     /// <summary>What the screen shows, and the player's car in a race.</summary>
     public static string State()
     {
         StringBuilder s = new StringBuilder();
         int level = Engine.loadedLevel;
         s.AppendLine("level " + level + " (" + Levels.levelNames[level] + "), time " + Number(Time.time) + " s, timeScale " + Time.timeScale);
-        s.AppendLine("panels: " + string.Join(", ", Levels.panels.Where(p => p != null && p.activeInHierarchy).Select(p => p.name)));
+        s.AppendLine("panels: " + Panels());
         List<GameObject> scene = Engine.SceneObjects().FindAll(g => g.activeInHierarchy);
         s.AppendLine("labels: " + string.Join(" | ", scene.Select(g => g.GetComponent<UILabel>()).Where(l => l != null && l.enabled)
             .Select(l => l.name + " \"" + l.text.Replace("\n", " / ") + "\"" + (l.color == Color.white ? "" : " (" + l.color + ")"))));

@@ -17,8 +17,6 @@ public class MenuTests : GameTest
 
     private static bool Locked(string paint) { return Runner.Find(paint).transform.FindChild("lock").GetComponent<UISprite>().enabled; }
 
-    private static string Panels() { return string.Join(", ", Levels.panels.Where(p => p.activeInHierarchy).Select(p => p.name)); }
-
     private static bool Logged(string line) { return Engine.log.Any(l => l.Contains(line)); }
 
     /// <summary>The camera's place in front of a car, as MenuCamera sets it.</summary>
@@ -260,12 +258,12 @@ public class MenuTests : GameTest
         {
             if (from == "Cars") Ok(Runner.Tap("ModeNormal"));
             Ok(Runner.Call("MenuController", "OpenShop"));
-            Assert.Equal("Shop", Panels());
+            Assert.Equal("Shop", Runner.Panels());
             Ok(Runner.Call("MenuController", "BackFromShop"));
             Ok(Runner.Call("MenuController", "EnterOptions"));
-            Assert.Equal("Options", Panels());
+            Assert.Equal("Options", Runner.Panels());
             Ok(Runner.Call("MenuController", "LeaveOptions"));
-            Assert.Equal(from, Panels());
+            Assert.Equal(from, Runner.Panels());
         }
     }
 
