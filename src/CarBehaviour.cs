@@ -91,7 +91,7 @@ public class CarBehaviour : MonoBehaviour {
   public bool godMode;
 
   private void Awake() {
-    if (SingletonBehaviour<GameManager>.instance == null) enabled = false;
+    if (SingletonBehaviour<GameManager>.instance == null) { enabled = false; return; }
 
     _transform = transform;
     _rigidbody = rigidbody;
@@ -148,8 +148,8 @@ public class CarBehaviour : MonoBehaviour {
   }
 
   private void Update() {
-    // Nothing changes while the race is frozen (pause, tutorial, continue panel).
-    if (dead || Time.timeScale == 0f) return;
+    // Nothing changes while the race is paused or frozen (pause, tutorial, continue panel).
+    if (dead || SingletonBehaviour<GameManager>.instance.pause || Time.timeScale == 0f) return;
     // Distance grows 10 units per second of play, independent of actual speed.
     SingletonBehaviour<GameManager>.instance.distance += Time.deltaTime * 10;
 
@@ -245,8 +245,8 @@ public class CarBehaviour : MonoBehaviour {
     if (StraightEndlessGenerator.XTrack(this.transform.position.x) < 0) {
       this.currentTrack = 0;
     }
-    if (StraightEndlessGenerator.XTrack(this.transform.position.x) > StraightEndlessGenerator.numberOfTracks) {
-      this.currentTrack = StraightEndlessGenerator.numberOfTracks;
+    if (StraightEndlessGenerator.XTrack(this.transform.position.x) > StraightEndlessGenerator.numberOfTracks - 1) {
+      this.currentTrack = StraightEndlessGenerator.numberOfTracks - 1;
     }
     // Stored after moving so the next Jumping call can measure this step's forward travel.
     this.zPositionMemory = this.transform.position.z;
@@ -506,7 +506,7 @@ public class CarBehaviour : MonoBehaviour {
     // With crashProtection on, Die does nothing, but callers have already spawned the explosion
     // and killed the other vehicle.
     if (SingletonBehaviour<GameManager>.instance.crashProtection) return;
-    this.shadow.gameObject.SetActive(false);
+    if (shadow != null) this.shadow.gameObject.SetActive(false);
     rigidbody.constraints = RigidbodyConstraints.None;
     rigidbody.useGravity = true;
     this.transform.position =

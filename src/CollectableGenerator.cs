@@ -94,9 +94,9 @@ public class CollectablesGenerator : SingletonBehaviour<CollectablesGenerator>
                 }
                 else
                 {
-                    // With spawnAmount 12 a lane takes 3 to 4; with 6 it takes 1 to 6, and the
-                    // loop stops once counter reaches spawnAmount.
-                    spawnCnt = UnityEngine.Random.Range(spawnAmount / tracksCount, (spawnAmount>10? spawnAmount / 3 : spawnAmount) + 1);
+                    // With spawnAmount 12 a lane takes 3 to 4; with 6 it takes 1 to 6, never more
+                    // than is left, and the loop stops once counter reaches spawnAmount.
+                    spawnCnt = Mathf.Min(spawnAmount - counter, UnityEngine.Random.Range(spawnAmount / tracksCount, (spawnAmount>10? spawnAmount / 3 : spawnAmount) + 1));
                 }
 
                 if (collectable.inRow)
@@ -107,14 +107,14 @@ public class CollectablesGenerator : SingletonBehaviour<CollectablesGenerator>
                     // shifted or shortened to fit the chunk.
                     if (firstZPosition + spawnCnt * 2 > size)
                     {
-                        firstZPosition -= (((int)size - spawnCnt * 2+(int)firstZPosition) / 2) ;
+                        firstZPosition -= ((spawnCnt * 2 + (int)firstZPosition - (int)size) / 2) ;
                         if (firstZPosition < 0)
                         {
                             firstZPosition = 0;
                         }
                         if (firstZPosition+spawnCnt*2 > size)
                         {
-                            spawnCnt -= (((int)size - spawnCnt * 2 + (int)firstZPosition) / 2);
+                            spawnCnt -= ((spawnCnt * 2 + (int)firstZPosition - (int)size) / 2);
                         }
                     }
 

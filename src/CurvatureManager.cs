@@ -62,7 +62,6 @@ public class CurvatureManager : MonoBehaviour {
 		}
 		SetCurve (offset);
 		SetDistance (Parameters.Distance);
-		SetDistance (100f);
 		nextHorizontalCurve = offset.x;
 	}
 	
@@ -110,7 +109,6 @@ public class CurvatureManager : MonoBehaviour {
 			}
 
 			SetDistance (Parameters.Distance);
-			SetDistance(200f);
 		}
 	}
 

@@ -8,7 +8,7 @@ public static class GnatMisc {
     public static System.Random random = new System.Random ();
 
     public static int NextExcluding (this System.Random rand, int maxValue, int excluding) {
-        int value = random.Next(maxValue - 1);
+        int value = rand.Next(maxValue - 1);
         if (value >= excluding) {
             value ++;
         }
@@ -18,7 +18,7 @@ public static class GnatMisc {
     public static int NextExcluding (this System.Random rand, int maxValue, System.Collections.Generic.IEnumerable<int> excluding) {
         // The draw range shrinks by the number of excluded values. Each excluded value at or below
         // the result, in rising order, steps it up by one.
-        int value = random.Next(maxValue - excluding.Count());
+        int value = rand.Next(maxValue - excluding.Count());
         foreach (int skipped in excluding.OrderBy(e => e)) {
             if (value >= skipped) {
                 value ++;

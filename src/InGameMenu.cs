@@ -269,7 +269,7 @@ public class InGameMenu : SingletonBehaviour<InGameMenu> {
 	private void InfoStuff(){
 		enabledTime = Time.time;
 		if(!infoLabel.enabled){
-			infoLabel.transform.localPosition = Vector3.zero;
+			infoLabel.transform.localPosition = position = Vector3.zero;
 			infoLabel.enabled = true;
 		}
 	}

@@ -47,7 +47,7 @@ public class PasserbyBehaviour : MonoBehaviour {
 
 	void Update () {
 
-		if (Input.GetKeyDown(KeyCode.T)) {
+		if (Input.GetKeyDown(KeyCode.T) && !dead) {
 			Die();
 		}
 

@@ -164,6 +164,8 @@ public class PoliceBehaviour : MonoBehaviour {
 					// if direction is out of tracks, redo
 					if (currentTrack == StraightEndlessGenerator.numberOfTracks - 1 && turnDirection > 0 || currentTrack == 0 && turnDirection < 0) {
 						turnDirection *= -1;
+						// The inner lane, the only one left, is checked too.
+						blocked = colliders.Any(a => (Mathf.Abs(a.transform.position.x - StraightEndlessGenerator.TrackX(currentTrack + turnDirection)) <= 0.2f) && a.transform.position.z > _transform.position.z - 5);
 					}
 				}
 

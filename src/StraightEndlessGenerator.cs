@@ -62,8 +62,6 @@ public class StraightEndlessGenerator : MonoBehaviour {
 
         ShuffleSegments(); //Create a ramom queue of segments
 
-        currentNode = 0;
-
         if (isStartingGenerator) {
             currentNode = 0;
         } else {
@@ -213,12 +211,10 @@ public class StraightEndlessGenerator : MonoBehaviour {
         if ((previousSegmentIdx + 1) % segmentPrefabList.Length == 0) {
             if (OnGenerationListEOL != null) {
                 OnGenerationListEOL();
-
-                // A new order is drawn only when some listener is subscribed to
-                // OnGenerationListEOL.
-                if (randomizedGeneration) {
-                    ShuffleSegments();
-                }
+            }
+            // A new order is drawn for the next pass through the list.
+            if (randomizedGeneration) {
+                ShuffleSegments();
             }
         }
 

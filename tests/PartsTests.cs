@@ -72,6 +72,8 @@ public class PartsTests : GameTest
         System.Random draws = new System.Random(1);
         Assert.Equal(new[] { 1, 2 }, Enumerable.Range(0, 100).Select(_ => draws.NextExcluding(3, 0)).Distinct().OrderBy(v => v));
         Assert.Equal(new[] { 1, 3 }, Enumerable.Range(0, 100).Select(_ => draws.NextExcluding(4, new[] { 2, 0 })).Distinct().OrderBy(v => v));
+        System.Random seeded = new System.Random(5), same = new System.Random(5);
+        Assert.Equal(Enumerable.Range(0, 20).Select(_ => seeded.NextExcluding(9, 4)).ToArray(), Enumerable.Range(0, 20).Select(_ => same.NextExcluding(9, 4)).ToArray());
         Assert.Equal(3, GnatMisc.mod(-1, 4));
         Assert.Equal(1, GnatMisc.mod(5, 4));
         HashSet<GameSettings.GameModes> drawn = new HashSet<GameSettings.GameModes>();

@@ -139,6 +139,7 @@ public class RaceTests : GameTest
         }
         Assert.Subset(seen, new HashSet<string> { "PoliceBaricade", "Fence", "Passerby", "crate", "Ramp", "cash", "nitro", "fuel" });
         Assert.NotEqual(curve, CurvatureManager.instance.offset.x);
+        Assert.Equal(CurvatureManager.instance.Parameters.Distance, road.GetChild(0).FindChild("Asphalt").renderer.material.GetFloat("_Dist"));
         Assert.False(Player.dead);
     }
 
@@ -223,6 +224,13 @@ public class RaceTests : GameTest
         Runner.Wait(3);
         Assert.Equal(0f, Player.bustedProgress);
         Assert.False(Shown("BustedIcon"));
+        // On the edge lane, blocked ahead and in the lane beside, a police car stays where it is.
+        PoliceBehaviour edge = Police(-2, 20).GetComponent<PoliceBehaviour>();
+        Mob(-2, 27, true);
+        Mob(-1, 27, true);
+        Runner.Frames(3);
+        Assert.Equal((0, true), (edge.currentTrack, edge.blocked));
+        edge.Die();
         Police(1, 0);
         Runner.Wait(9);
         Assert.True(Shown("Continue"));
@@ -395,6 +403,11 @@ public class RaceTests : GameTest
         police.GetComponent<PoliceBehaviour>().Die();
         Assert.True(Shown("Game") && !Shown("Pause") && !Shown("Help2"));
         Assert.False(Everyplay.IsPaused());
+        GameManager.instance.pause = true;
+        fuel = Player.fuel;
+        Runner.Wait(1);
+        Assert.Equal(fuel, Player.fuel);
+        GameManager.instance.pause = false;
         Crash();
         Ok(Runner.Call("InGameMenu", "GameOver"));
         Ok(Runner.Call("InGameMenu", "WatchReplay"));
@@ -534,6 +547,7 @@ public class RaceTests : GameTest
         Assert.Equal((1, 1), (menu.playerScore.vehiclesWrecked, menu.playerScore.policeWrecked));
         Assert.False(Player.dead);
         Runner.Wait(3);
+        Player.shadow = null;
         Mob(0, 10, false);
         Runner.Wait(2.5f);
         Assert.True(Player.dead);

@@ -47,6 +47,7 @@ namespace UnityEngine
 
         public void SetVector(string propertyName, Vector4 vector) { values[propertyName] = vector; }
         public void SetFloat(string propertyName, float value) { values[propertyName] = value; }
+        public float GetFloat(string propertyName) { return (float)values[propertyName]; }
     }
 
     public class Renderer : Component
