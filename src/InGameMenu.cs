@@ -343,6 +343,7 @@ public class InGameMenu : SingletonBehaviour<InGameMenu> {
         if (NextpeerController.instance.nextpeerGame)
         {
             NextpeerController.instance.PlayerExitsTournament((uint)totalScore);
+            Application.LoadLevel(1);
         }
         else
         {

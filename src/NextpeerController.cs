@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Tournaments: one that Nextpeer starts is a race in normal mode; leaving it reports the score
-/// and returns to the menu.
+/// Tournaments: one that Nextpeer starts is a race in normal mode; leaving it reports the score,
+/// and the caller returns to the menu.
 /// </summary>
 public class NextpeerController : SingletonBehaviour<NextpeerController> {
 	public bool nextpeerGame;
@@ -20,6 +20,5 @@ public class NextpeerController : SingletonBehaviour<NextpeerController> {
 	public void PlayerExitsTournament(uint score) {
 		Nextpeer.ReportTournamentOver(score);
 		nextpeerGame = false;
-		Application.LoadLevel(1);
 	}
 }

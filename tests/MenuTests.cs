@@ -338,6 +338,17 @@ public class MenuTests : GameTest
         Assert.Equal(1, Engine.loadedLevel);
         Assert.True(Shown("Intro"));
         Assert.False(NextpeerController.instance.nextpeerGame);
+
+        // Leaving a paused tournament race through the main-menu button reports and returns too.
+        Ok(Runner.Call("MenuController", "SelectMultiplayer"));
+        Runner.Wait(0.5f);
+        Ok(Runner.Call("MenuController", "StartGame"));
+        Runner.Wait(1);
+        Ok(Runner.Call("InGameMenu", "Pause"));
+        Ok(Runner.Call("InGameMenu", "LoadMainMenu"));
+        Runner.Frames(1);
+        Assert.Equal(1, Engine.loadedLevel);
+        Assert.False(NextpeerController.instance.nextpeerGame);
     }
 
     [Fact]
