@@ -18,7 +18,7 @@ public class AudioSingleton : SingletonBehaviour<AudioSingleton> {
 	/// Engine and nitro share one source, and volume works as on/off.
 	/// </summary>
 	public void PlayEngineSound() {
-	    EngineSound.volume = SingletonBehaviour<GameSettings>.instance.muteSFX ? 0f : 1f;
+	    EngineSound.volume = GameSettings.instance.muteSFX ? 0f : 1f;
 	}
 	
 	public void StopEngineSound() {

@@ -54,7 +54,7 @@ public class BlueprintGenerator : SingletonBehaviour<BlueprintGenerator>
             foreach (singleObject O in li)
             {
                 // O.x indexes the four-entry tracksX array, so a lane outside 0 to 3 throws.
-                ubPosition.x = SingletonBehaviour<BlueprintGenerator>.instance.tracksX[O.x];
+                ubPosition.x = BlueprintGenerator.instance.tracksX[O.x];
                 ubPosition.y = chunk.position.y;
                 // Worked example with chunksize 100: quarters are 25 long, so y = 2 lands at 12.5
                 // + 50 = 62.5 units into the chunk.
@@ -76,7 +76,7 @@ public class BlueprintGenerator : SingletonBehaviour<BlueprintGenerator>
                             for(int p=1;p<8;p++)
                             {
                                 chnk.z = ubPosition.z + p;
-                                OB = (GameObject)Instantiate(SingletonBehaviour<BlueprintGenerator>.instance.objPrefabs[(int)O.myType], chnk, ubRotation);
+                                OB = (GameObject)Instantiate(BlueprintGenerator.instance.objPrefabs[(int)O.myType], chnk, ubRotation);
                                 OB.transform.parent = chunk;
                             }
                         }
@@ -93,7 +93,7 @@ public class BlueprintGenerator : SingletonBehaviour<BlueprintGenerator>
                 }
                 // objPrefabs is indexed by the obj enum value, so the array must follow the enum
                 // order.
-                OB = (GameObject)Instantiate(SingletonBehaviour<BlueprintGenerator>.instance.objPrefabs[(int)O.myType], ubPosition, ubRotation);
+                OB = (GameObject)Instantiate(BlueprintGenerator.instance.objPrefabs[(int)O.myType], ubPosition, ubRotation);
                 // A FATGUY is left unparented, so it is not a child of the chunk.
                 if (O.myType != obj.FATGUY)
                 {

@@ -17,7 +17,7 @@ public class CarBehaviour : MonoBehaviour {
     get {
       // Fraction of nitro left, 0..1; 0 whenever the timer is at or below zero, so callers can
       // test nitroLeft <= 0 for "no nitro".
-      return this.nitroTime > 0 ? this.nitroTime / SingletonBehaviour<GameManager>.instance.maxNitroTime : 0;
+      return this.nitroTime > 0 ? this.nitroTime / GameManager.instance.maxNitroTime : 0;
     }
   }
 
@@ -30,7 +30,7 @@ public class CarBehaviour : MonoBehaviour {
   public float magnetLeft {
     get {
       return this.magnetTime > 0
-          ? this.magnetTime / SingletonBehaviour<GameManager>.instance.maxMagnetTime
+          ? this.magnetTime / GameManager.instance.maxMagnetTime
           : 0;
     }
   }
@@ -91,7 +91,7 @@ public class CarBehaviour : MonoBehaviour {
   public bool godMode;
 
   private void Awake() {
-    if (SingletonBehaviour<GameManager>.instance == null) { enabled = false; return; }
+    if (GameManager.instance == null) { enabled = false; return; }
 
     _transform = transform;
     _rigidbody = rigidbody;
@@ -113,11 +113,11 @@ public class CarBehaviour : MonoBehaviour {
     temporaryVector.x -= 2;
     temporaryVector.y += 0.5f;
     temporaryVector.z += 0.5f;
-    GameObject leftPoliceSensor = Instantiate(SingletonBehaviour<GameManager>.instance.carSensor, temporaryVector, Quaternion.identity) as GameObject;
+    GameObject leftPoliceSensor = Instantiate(GameManager.instance.carSensor, temporaryVector, Quaternion.identity) as GameObject;
     leftPoliceSensor.transform.parent = transform;
     this.leftPoliceSensor = leftPoliceSensor.GetComponent<Sensor>();
     temporaryVector.x += 4;
-    GameObject rightPoliceSensor = Instantiate(SingletonBehaviour<GameManager>.instance.carSensor, temporaryVector, Quaternion.identity) as GameObject;
+    GameObject rightPoliceSensor = Instantiate(GameManager.instance.carSensor, temporaryVector, Quaternion.identity) as GameObject;
     rightPoliceSensor.transform.parent = transform;
     this.rightPoliceSensor = rightPoliceSensor.GetComponent<Sensor>();
 
@@ -128,12 +128,12 @@ public class CarBehaviour : MonoBehaviour {
     temporaryVector.y += 0.5f;
     temporaryVector.z++;
 
-    sparksPrefabLeft = (GameObject) Instantiate(SingletonBehaviour<GameManager>.instance.sparkParticles, temporaryVector, Quaternion.identity);
+    sparksPrefabLeft = (GameObject) Instantiate(GameManager.instance.sparkParticles, temporaryVector, Quaternion.identity);
     sparksPrefabLeft.particleSystem.Stop();
     sparksPrefabLeft.transform.parent = transform;
 
     temporaryVector.x += 1.2f;
-    sparksPrefabRight = (GameObject) Instantiate(SingletonBehaviour<GameManager>.instance.sparkParticles, temporaryVector, Quaternion.identity);
+    sparksPrefabRight = (GameObject) Instantiate(GameManager.instance.sparkParticles, temporaryVector, Quaternion.identity);
     sparksPrefabRight.particleSystem.Stop();
     sparksPrefabRight.transform.parent = transform;
 
@@ -144,25 +144,25 @@ public class CarBehaviour : MonoBehaviour {
   private void Start() {
     // Lane changes are ignored for the first 1.4 s of a run.
     DisableSteeringFor(1.4f);
-    fuel = SingletonBehaviour<GameManager>.instance.maxFuelCapacity;
+    fuel = GameManager.instance.maxFuelCapacity;
   }
 
   private void Update() {
     // Nothing changes while the race is paused or frozen (pause, tutorial, continue panel).
-    if (dead || SingletonBehaviour<GameManager>.instance.pause || Time.timeScale == 0f) return;
+    if (dead || GameManager.instance.pause || Time.timeScale == 0f) return;
     // Distance grows 10 units per second of play, independent of actual speed.
-    SingletonBehaviour<GameManager>.instance.distance += Time.deltaTime * 10;
+    GameManager.instance.distance += Time.deltaTime * 10;
 
     if (nitroTime > 0) {
       this.speedMultipler = 1.6f;
       nitroTime -= Time.deltaTime;
     } else {
       // Braking only takes effect while grounded (y <= 0), so it cannot slow a jump.
-      if (SingletonBehaviour<PlayerInput>.instance.braking && nitroTime <= 0 && _transform.position.y <= 0) {
+      if (PlayerInput.instance.braking && nitroTime <= 0 && _transform.position.y <= 0) {
         this.speedMultipler = Mathf.Lerp(this.speedMultipler, 0.4f, Time.deltaTime * 5);
       } else if (nitroTime <= 0) {
         this.speedMultipler = Mathf.Lerp(this.speedMultipler, 1f, Time.deltaTime * 5);
-        SingletonBehaviour<AudioSingleton>.instance.PlayEngineClip();
+        AudioSingleton.instance.PlayEngineClip();
       }
     }
     // One police car alongside fills the meter at 0.005 * uberBustedMultiplier per frame, two at
@@ -170,9 +170,9 @@ public class CarBehaviour : MonoBehaviour {
     // second, so the rate depends on frame rate.
     if (rightPoliceSensor.isPolice || leftPoliceSensor.isPolice) {
       if (rightPoliceSensor.isPolice && leftPoliceSensor.isPolice) {
-        this.bustedMultiplier = 2 * SingletonBehaviour<GameManager>.instance.uberBustedMultiplier;
+        this.bustedMultiplier = 2 * GameManager.instance.uberBustedMultiplier;
       } else {
-        this.bustedMultiplier = SingletonBehaviour<GameManager>.instance.uberBustedMultiplier;
+        this.bustedMultiplier = GameManager.instance.uberBustedMultiplier;
       }
 
       if (bustedProgress < 1.0f) {
@@ -194,7 +194,7 @@ public class CarBehaviour : MonoBehaviour {
     // first so Update stops running afterwards.
     if (this.fuel <= 0 || this.bustedProgress >= 1.0f) {
       this.dead = true;
-      SingletonBehaviour<GameManager>.instance.GameOver(this.fuel <= 0
+      GameManager.instance.GameOver(this.fuel <= 0
           ? GameManager.GameOverCause.fuel
           : GameManager.GameOverCause.busted);
     }
@@ -207,12 +207,12 @@ public class CarBehaviour : MonoBehaviour {
   }
 
   private void FixedUpdate() {
-    if (SingletonBehaviour<GameManager>.instance.pause || dead) {
-      SingletonBehaviour<AudioSingleton>.instance.StopEngineSound();
+    if (GameManager.instance.pause || dead) {
+      AudioSingleton.instance.StopEngineSound();
       return;
     }
 
-    SingletonBehaviour<AudioSingleton>.instance.PlayEngineSound();
+    AudioSingleton.instance.PlayEngineSound();
 
     // Jumping runs before MovePosition so the raised y it writes is carried into the rigidbody
     // position read in CalculateDesiredPosition2.
@@ -313,7 +313,7 @@ public class CarBehaviour : MonoBehaviour {
         this._transform.rotation = Quaternion.Euler(-(this._transform.position.y / yPosytionMemory * 30), 0, 0);
       }
       if (this.transform.position.y <= 0) {
-        SingletonBehaviour<StraightEndlessCamera>.instance.Shake(0.2f);
+        StraightEndlessCamera.instance.Shake(0.2f);
         this.alignYPosition = false;
         this._transform.position = new Vector3(this.transform.position.x, 0, this.transform.position.z);
       }
@@ -344,9 +344,9 @@ public class CarBehaviour : MonoBehaviour {
                                          12.5f,
                                          Time.fixedDeltaTime);
     desiredPosition.z = _rigidbody.position.z
-        + (SingletonBehaviour<GameManager>.instance.speed * this.speedMultipler * SingletonBehaviour<GameManager>.instance.speedMultiplier)
+        + (GameManager.instance.speed * this.speedMultipler * GameManager.instance.speedMultiplier)
         * Time.fixedDeltaTime;
-    this.speed = SingletonBehaviour<GameManager>.instance.speed * this.speedMultipler * SingletonBehaviour<GameManager>.instance.speedMultiplier;
+    this.speed = GameManager.instance.speed * this.speedMultipler * GameManager.instance.speedMultiplier;
     strafeVelocityChange =
         previousStrafeVelocity - currentStrafeVelocity;
     // Reduces the strafe velocity change per step to -1, 0 or 1 with a 0.1 dead zone; the sign is
@@ -378,9 +378,9 @@ public class CarBehaviour : MonoBehaviour {
                                          12.5f,
                                          Time.fixedDeltaTime);
     this.tempPosition.z = _rigidbody.position.z
-        + (SingletonBehaviour<GameManager>.instance.speed * this.speedMultipler * SingletonBehaviour<GameManager>.instance.speedMultiplier)
+        + (GameManager.instance.speed * this.speedMultipler * GameManager.instance.speedMultiplier)
         * Time.fixedDeltaTime;
-    this.speed = SingletonBehaviour<GameManager>.instance.speed * this.speedMultipler * SingletonBehaviour<GameManager>.instance.speedMultiplier;
+    this.speed = GameManager.instance.speed * this.speedMultipler * GameManager.instance.speedMultiplier;
 	strafeVelocityChange =
 		previousStrafeVelocity - currentStrafeVelocity;
 	if (strafeVelocityChange > 0.1f) {
@@ -423,8 +423,8 @@ public class CarBehaviour : MonoBehaviour {
       // past the ramp's z. Anything else releases the rigidbody and ends the run.
       if (nitroTime > 0
           || (this._transform.position.z - other.transform.position.z) < 1.1f
-          || SingletonBehaviour<GameManager>.instance.blinking) {
-        SingletonBehaviour<InGameMenu>.instance.JumpInfo();
+          || GameManager.instance.blinking) {
+        InGameMenu.instance.JumpInfo();
         // Hitting a second ramp mid-air restarts from the first ramp's launch energy instead of
         // the decayed value.
         if (this.alignYPosition) {
@@ -435,12 +435,12 @@ public class CarBehaviour : MonoBehaviour {
 
         this.temporaryGravity = this.gravitationPower;
         this.alignYPosition = true;
-        SingletonBehaviour<GameManager>.instance.PlayJump();
+        GameManager.instance.PlayJump();
       } else {
 		rigidbody.constraints = RigidbodyConstraints.None;
 		rigidbody.useGravity = true;
 		this.dead = true;
-		SingletonBehaviour<GameManager>.instance.GameOver(GameManager.GameOverCause.crash);
+		GameManager.instance.GameOver(GameManager.GameOverCause.crash);
       }
     }
   }
@@ -463,7 +463,7 @@ public class CarBehaviour : MonoBehaviour {
           spawnSparks(col);
         }
         
-        SingletonBehaviour<InGameMenu>.instance.CarHitInfo();
+        InGameMenu.instance.CarHitInfo();
         
         currentMobCollision.Die();
       }
@@ -484,7 +484,7 @@ public class CarBehaviour : MonoBehaviour {
         }
         
  
-        SingletonBehaviour<InGameMenu>.instance.PoliceHitInfo();
+        InGameMenu.instance.PoliceHitInfo();
         currentPoliceCollision.Die();
       }
       if (col.transform.CompareTag("PoliceBaricade")) {
@@ -505,37 +505,37 @@ public class CarBehaviour : MonoBehaviour {
   public void Die() {
     // With crashProtection on, Die does nothing, but callers have already spawned the explosion
     // and killed the other vehicle.
-    if (SingletonBehaviour<GameManager>.instance.crashProtection) return;
+    if (GameManager.instance.crashProtection) return;
     if (shadow != null) this.shadow.gameObject.SetActive(false);
     rigidbody.constraints = RigidbodyConstraints.None;
     rigidbody.useGravity = true;
     this.transform.position =
         new Vector3(this.transform.position.x, -0.5f, this.transform.position.z);
     this.dead = true;
-    SingletonBehaviour<GameManager>.instance.GameOver(GameManager.GameOverCause.crash);
+    GameManager.instance.GameOver(GameManager.GameOverCause.crash);
   }
 
 
   public void UseNitro() {
     // Picking up nitro resets the timer to the full duration; it does not add to time left.
-    this.nitroTime = SingletonBehaviour<GameManager>.instance.maxNitroTime;
-    SingletonBehaviour<AudioSingleton>.instance.PlayNitroClip();
+    this.nitroTime = GameManager.instance.maxNitroTime;
+    AudioSingleton.instance.PlayNitroClip();
   }
 
   public void UseMagnet() {
     this.magnet = true;
-    this.magnetTime = SingletonBehaviour<GameManager>.instance.maxMagnetTime;
+    this.magnetTime = GameManager.instance.maxMagnetTime;
   }
 
   public void spawnExplosion() {
     Vector3 explosPos = this.transform.position;
     explosPos.z++;
-    Instantiate(SingletonBehaviour<GameManager>.instance.explosionParticles, explosPos, Quaternion.identity);
-    if (SingletonBehaviour<GameSettings>.instance != null) {
-      if (SingletonBehaviour<GameSettings>.instance.muteSFX == false) {
+    Instantiate(GameManager.instance.explosionParticles, explosPos, Quaternion.identity);
+    if (GameSettings.instance != null) {
+      if (GameSettings.instance.muteSFX == false) {
         // Picks a random crash clip; Random.Range with ints excludes the upper bound.
-        audioS.clip = SingletonBehaviour<AudioSingleton>.instance.sfx_Crash_Array[Random.Range(
-            0, SingletonBehaviour<AudioSingleton>.instance.sfx_Crash_Array.Length)];
+        audioS.clip = AudioSingleton.instance.sfx_Crash_Array[Random.Range(
+            0, AudioSingleton.instance.sfx_Crash_Array.Length)];
         audioS.Play();
       }
     }
@@ -551,10 +551,10 @@ public class CarBehaviour : MonoBehaviour {
     if (_col.contacts[0].point.x >= this.transform.position.x) {
       sparksPrefabRight.particleSystem.Play();
     }
-    if (SingletonBehaviour<GameSettings>.instance != null) {
-      if (SingletonBehaviour<GameSettings>.instance.muteSFX == false) {
-        audioS.clip = SingletonBehaviour<AudioSingleton>.instance.sfx_SideHitCrash_Array[Random.Range(
-            0, SingletonBehaviour<AudioSingleton>.instance.sfx_SideHitCrash_Array.Length)];
+    if (GameSettings.instance != null) {
+      if (GameSettings.instance.muteSFX == false) {
+        audioS.clip = AudioSingleton.instance.sfx_SideHitCrash_Array[Random.Range(
+            0, AudioSingleton.instance.sfx_SideHitCrash_Array.Length)];
         audioS.Play();
       }
     }

@@ -3,7 +3,7 @@ using UnityEngine;
 public class FenceBehaviour : MonoBehaviour {
   void OnCollisionEnter(Collision col) {
     if (col.transform.CompareTag("Player")) {
-      SingletonBehaviour<GameManager>.instance.PlayCrashCrate();
+      GameManager.instance.PlayCrashCrate();
     }
 
     // Any collision, not only with the player, drops the fence below the road and lets gravity

@@ -115,14 +115,14 @@ public class GameManager : SingletonBehaviour<GameManager>
 	{
 		// Without GameSettings, as when the race scene is loaded directly, the first car and the
 		// inspector defaults are used.
-		if (SingletonBehaviour<GameSettings>.instance != null)
+		if (GameSettings.instance != null)
 		{
 			if (Everyplay.IsSupported() && Everyplay.IsRecordingSupported())
 			{
 				isEverplay = true;
 			}
-			carIndex = SingletonBehaviour<GameSettings>.instance.selectedCar;
-			switch (SingletonBehaviour<GameSettings>.instance.selectedMode)
+			carIndex = GameSettings.instance.selectedCar;
+			switch (GameSettings.instance.selectedMode)
 			{
 			case GameSettings.GameModes.normal:
 				maxNitroTime = 4f;
@@ -165,7 +165,7 @@ public class GameManager : SingletonBehaviour<GameManager>
 				speed = 40f;
 				break;
 			}
-			Debug.Log("GAMEMODE: " + SingletonBehaviour<GameSettings>.instance.selectedMode);
+			Debug.Log("GAMEMODE: " + GameSettings.instance.selectedMode);
 		}
 		else
 		{
@@ -177,11 +177,11 @@ public class GameManager : SingletonBehaviour<GameManager>
 		playerCarBehaviour = gameObject.GetComponent<CarBehaviour>();
 		playerTransform = gameObject.transform;
 		gameTime = 0f;
-		if (SingletonBehaviour<GameSettings>.instance != null)
+		if (GameSettings.instance != null)
 		{
-			gameObject.transform.FindChild("Body").renderer.material = SingletonBehaviour<GameSettings>.instance.materials[SingletonBehaviour<GameSettings>.instance.selectedMaterial];
+			gameObject.transform.FindChild("Body").renderer.material = GameSettings.instance.materials[GameSettings.instance.selectedMaterial];
 		}
-		SingletonBehaviour<StraightEndlessCamera>.instance.target = gameObject.rigidbody;
+		StraightEndlessCamera.instance.target = gameObject.rigidbody;
 		// Each later car index adds one to base speed; e.g. car 2 in normal mode starts at 27.
 		speed += carIndex;
 		blinking = false;
@@ -211,44 +211,44 @@ public class GameManager : SingletonBehaviour<GameManager>
 
 	public void PlayBigCashSound()
 	{
-		if (SingletonBehaviour<GameSettings>.instance != null && !SingletonBehaviour<GameSettings>.instance.muteSFX)
+		if (GameSettings.instance != null && !GameSettings.instance.muteSFX)
 		{
-			ExtraAudioS.clip = SingletonBehaviour<AudioSingleton>.instance.sfx_Big_Cash;
+			ExtraAudioS.clip = AudioSingleton.instance.sfx_Big_Cash;
 			ExtraAudioS.Play();
 		}
 	}
 
 	public void PlayCashSound()
 	{
-		if (SingletonBehaviour<GameSettings>.instance != null && !SingletonBehaviour<GameSettings>.instance.muteSFX && !ExtraAudioS.isPlaying)
+		if (GameSettings.instance != null && !GameSettings.instance.muteSFX && !ExtraAudioS.isPlaying)
 		{
-			ExtraAudioS.PlayOneShot(SingletonBehaviour<AudioSingleton>.instance.sfx_Cash);
+			ExtraAudioS.PlayOneShot(AudioSingleton.instance.sfx_Cash);
 		}
 	}
 
 	public void PlayJump()
 	{
-		if (SingletonBehaviour<GameSettings>.instance != null && !SingletonBehaviour<GameSettings>.instance.muteSFX)
+		if (GameSettings.instance != null && !GameSettings.instance.muteSFX)
 		{
-			ExtraAudioS.clip = SingletonBehaviour<AudioSingleton>.instance.sfx_Jump;
+			ExtraAudioS.clip = AudioSingleton.instance.sfx_Jump;
 			ExtraAudioS.Play();
 		}
 	}
 
 	public void PlayCrashCrate()
 	{
-		if (SingletonBehaviour<GameSettings>.instance != null && !SingletonBehaviour<GameSettings>.instance.muteSFX)
+		if (GameSettings.instance != null && !GameSettings.instance.muteSFX)
 		{
-			ExtraAudioS.clip = SingletonBehaviour<AudioSingleton>.instance.sfx_CrashCrate;
+			ExtraAudioS.clip = AudioSingleton.instance.sfx_CrashCrate;
 			ExtraAudioS.Play();
 		}
 	}
 
 	public void PlayPowerUp()
 	{
-		if (SingletonBehaviour<GameSettings>.instance != null && !SingletonBehaviour<GameSettings>.instance.muteSFX)
+		if (GameSettings.instance != null && !GameSettings.instance.muteSFX)
 		{
-			ExtraAudioS.clip = SingletonBehaviour<AudioSingleton>.instance.sfx_PowerUp;
+			ExtraAudioS.clip = AudioSingleton.instance.sfx_PowerUp;
 			ExtraAudioS.Play();
 		}
 	}
@@ -350,12 +350,12 @@ public class GameManager : SingletonBehaviour<GameManager>
 	{
 		// The two-second delay lets crash effects play before the continue menu appears.
 		yield return new WaitForSeconds(2f);
-		SingletonBehaviour<InGameMenu>.instance.Continue(cause);
+		InGameMenu.instance.Continue(cause);
 		if (isEverplay)
 		{
-			Everyplay.SetMetadata("Vehicles Wrecked", SingletonBehaviour<InGameMenu>.instance.playerScore.vehiclesWrecked);
-			Everyplay.SetMetadata("Pedestrians Killed", SingletonBehaviour<InGameMenu>.instance.playerScore.pedestrinasKilled);
-			Everyplay.SetMetadata("Extra Scores", SingletonBehaviour<InGameMenu>.instance.playerScore.extraScore);
+			Everyplay.SetMetadata("Vehicles Wrecked", InGameMenu.instance.playerScore.vehiclesWrecked);
+			Everyplay.SetMetadata("Pedestrians Killed", InGameMenu.instance.playerScore.pedestrinasKilled);
+			Everyplay.SetMetadata("Extra Scores", InGameMenu.instance.playerScore.extraScore);
 			Everyplay.StopRecording();
 		}
 	}

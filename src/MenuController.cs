@@ -106,7 +106,7 @@ public class MenuController : SingletonBehaviour<MenuController>
 		paintLocksSprites.Sort((UISprite x, UISprite y) => string.Compare(x.transform.parent.name, y.transform.parent.name));
 		for (int m = 0; m < cars.Length; m++)
 		{
-			cars[m].isLocked = SingletonBehaviour<GameSettings>.instance.carsLocked[m];
+			cars[m].isLocked = GameSettings.instance.carsLocked[m];
 		}
 		// The first car is always playable, regardless of the saved lock state.
 		cars[0].isLocked = false;
@@ -124,7 +124,7 @@ public class MenuController : SingletonBehaviour<MenuController>
 	{
 		GoogleAnalytics.Client.SendScreenHit("Main");
 		panelIntro.SetActive(value: true);
-		cashLabel.text = SingletonBehaviour<GameSettings>.instance.cash.ToString();
+		cashLabel.text = GameSettings.instance.cash.ToString();
 		currentPanel = panelIntro;
 		HideLock();
 		AdsController.instance.ShowAd(AdsController.main_menu);
@@ -160,7 +160,7 @@ public class MenuController : SingletonBehaviour<MenuController>
 		// Multiplayer skips mode selection and is always played in normal mode.
 		if (multiplayerGame)
 		{
-			SingletonBehaviour<GameSettings>.instance.selectedMode = GameSettings.GameModes.normal;
+			GameSettings.instance.selectedMode = GameSettings.GameModes.normal;
 			buttonPlayLabel.text = "Start Tournament";
 			panelCars.SetActive(value: true);
 		}
@@ -173,7 +173,7 @@ public class MenuController : SingletonBehaviour<MenuController>
 		currentPanel = multiplayerGame ? panelCars : panelModes;
 		menuCamera.intro = false;
 		menuCamera.SaveIntroPosition();
-		menuCamera.SetRelativePosition(SingletonBehaviour<GameSettings>.instance.selectedCar, instantly: true);
+		menuCamera.SetRelativePosition(GameSettings.instance.selectedCar, instantly: true);
 		CameraFade.StartAlphaFade(Color.white, inout: true, 0.5f, 0f);
 	}
 
@@ -218,8 +218,8 @@ public class MenuController : SingletonBehaviour<MenuController>
 
 	public void UnlockCar()
 	{
-		cars[SingletonBehaviour<GameSettings>.instance.selectedCar].isLocked = false;
-		SingletonBehaviour<GameSettings>.instance.UnlockCar();
+		cars[GameSettings.instance.selectedCar].isLocked = false;
+		GameSettings.instance.UnlockCar();
 		CloseBuyCar();
 	}
 
@@ -235,13 +235,13 @@ public class MenuController : SingletonBehaviour<MenuController>
 		panelAdNotAvailable.SetActive(value: false);
 		// paintToUnlock is -1 when the video was for a car, so the buy-car panel is restored;
 		// otherwise the paint request is cleared and car selection returns.
-		if (SingletonBehaviour<VideoAdsController>.instance.paintToUnlock == -1)
+		if (VideoAdsController.instance.paintToUnlock == -1)
 		{
 			panelBuyCar.SetActive(value: true);
 			return;
 		}
 		panelCars.SetActive(value: true);
-		SingletonBehaviour<VideoAdsController>.instance.paintToUnlock = -1;
+		VideoAdsController.instance.paintToUnlock = -1;
 	}
 
 	public void ShowLock()
@@ -259,17 +259,17 @@ public class MenuController : SingletonBehaviour<MenuController>
 	public void OpenBuyCar()
 	{
 		panelCars.SetActive(value: false);
-		carCostLabel.text = "Buy for " + cars[SingletonBehaviour<GameSettings>.instance.selectedCar].cost;
-		carCostLabel.color = ((SingletonBehaviour<GameSettings>.instance.cash < cars[SingletonBehaviour<GameSettings>.instance.selectedCar].cost) ? Color.gray : Color.white);
-		carBuyNameLabel.text = cars[SingletonBehaviour<GameSettings>.instance.selectedCar].name;
-		carBuyMultiplierLabel.text = "Multiplier x" + cars[SingletonBehaviour<GameSettings>.instance.selectedCar].multiplier;
+		carCostLabel.text = "Buy for " + cars[GameSettings.instance.selectedCar].cost;
+		carCostLabel.color = ((GameSettings.instance.cash < cars[GameSettings.instance.selectedCar].cost) ? Color.gray : Color.white);
+		carBuyNameLabel.text = cars[GameSettings.instance.selectedCar].name;
+		carBuyMultiplierLabel.text = "Multiplier x" + cars[GameSettings.instance.selectedCar].multiplier;
 		panelBuyCar.SetActive(value: true);
 	}
 
 	public void CloseBuyCar()
 	{
 		panelBuyCar.SetActive(value: false);
-		if (cars[SingletonBehaviour<GameSettings>.instance.selectedCar].isLocked)
+		if (cars[GameSettings.instance.selectedCar].isLocked)
 		{
 			ShowLock();
 		}
@@ -284,17 +284,17 @@ public class MenuController : SingletonBehaviour<MenuController>
 	{
 		// Does nothing when cash is short; the cost label is already greyed in that case by
 		// OpenBuyCar.
-		if (SingletonBehaviour<GameSettings>.instance.cash >= cars[SingletonBehaviour<GameSettings>.instance.selectedCar].cost)
+		if (GameSettings.instance.cash >= cars[GameSettings.instance.selectedCar].cost)
 		{
-			SingletonBehaviour<GameSettings>.instance.AddCash(-cars[SingletonBehaviour<GameSettings>.instance.selectedCar].cost);
-			cashLabel.text = SingletonBehaviour<GameSettings>.instance.cash.ToString();
+			GameSettings.instance.AddCash(-cars[GameSettings.instance.selectedCar].cost);
+			cashLabel.text = GameSettings.instance.cash.ToString();
 			UnlockCar();
 		}
 	}
 
 	public void UnlockCarAd()
 	{
-		SingletonBehaviour<VideoAdsController>.instance.ShowVideoAd();
+		VideoAdsController.instance.ShowVideoAd();
 	}
 
 	public void StartGame()
@@ -302,11 +302,11 @@ public class MenuController : SingletonBehaviour<MenuController>
 		GoogleAnalytics.Client.SendEventHit("Buttons", "PlayGame", string.Empty, -1);
 		// Locked cars cannot start a race; the chosen car's materials, paint and multiplier are
 		// copied into GameSettings before the scene changes.
-		if (!cars[SingletonBehaviour<GameSettings>.instance.selectedCar].isLocked)
+		if (!cars[GameSettings.instance.selectedCar].isLocked)
 		{
-			SingletonBehaviour<GameSettings>.instance.materials = cars[SingletonBehaviour<GameSettings>.instance.selectedCar].materials;
-			SingletonBehaviour<GameSettings>.instance.selectedMaterial = cars[SingletonBehaviour<GameSettings>.instance.selectedCar].materialIdx;
-			SingletonBehaviour<GameSettings>.instance.pointMultiplier = cars[SingletonBehaviour<GameSettings>.instance.selectedCar].multiplier;
+			GameSettings.instance.materials = cars[GameSettings.instance.selectedCar].materials;
+			GameSettings.instance.selectedMaterial = cars[GameSettings.instance.selectedCar].materialIdx;
+			GameSettings.instance.pointMultiplier = cars[GameSettings.instance.selectedCar].multiplier;
 			if (multiplayerGame)
 			{
 				Debug.Log("NEXTPEER: LaunchDashboard");
@@ -356,11 +356,11 @@ public class MenuController : SingletonBehaviour<MenuController>
 
 	public void PreparePaints()
 	{
-		for (int i = 0; i < unlockedPaints[SingletonBehaviour<GameSettings>.instance.selectedCar].Length; i++)
+		for (int i = 0; i < unlockedPaints[GameSettings.instance.selectedCar].Length; i++)
 		{
 			// Once the player has accepted the review offer, every paint shows as unlocked for
 			// every car.
-			if (unlockedPaints[SingletonBehaviour<GameSettings>.instance.selectedCar][i] == 1 || PlayerPrefs.GetInt("Reviewed") == 1)
+			if (unlockedPaints[GameSettings.instance.selectedCar][i] == 1 || PlayerPrefs.GetInt("Reviewed") == 1)
 			{
 				paintLocksSprites[i].enabled = false;
 			}
@@ -373,8 +373,8 @@ public class MenuController : SingletonBehaviour<MenuController>
 
 	public void UnlockPaint(int paintIdx)
 	{
-		unlockedPaints[SingletonBehaviour<GameSettings>.instance.selectedCar][paintIdx] = 1;
-		PlayerPrefsX.SetIntArray("UnlockedPaintsCar" + SingletonBehaviour<GameSettings>.instance.selectedCar, unlockedPaints[SingletonBehaviour<GameSettings>.instance.selectedCar]);
+		unlockedPaints[GameSettings.instance.selectedCar][paintIdx] = 1;
+		PlayerPrefsX.SetIntArray("UnlockedPaintsCar" + GameSettings.instance.selectedCar, unlockedPaints[GameSettings.instance.selectedCar]);
 		PreparePaints();
 	}
 
@@ -419,18 +419,18 @@ public class MenuController : SingletonBehaviour<MenuController>
 		GoogleAnalytics.Client.SendEventHit("Buttons", "ColorButton", string.Empty, -1);
 		GameObject gameObject = UICamera.selectedObject;
 		int num = paintsMenu.IndexOf(gameObject.transform);
-		if (unlockedPaints[SingletonBehaviour<GameSettings>.instance.selectedCar][num] == 1 || PlayerPrefs.GetInt("Reviewed") == 1)
+		if (unlockedPaints[GameSettings.instance.selectedCar][num] == 1 || PlayerPrefs.GetInt("Reviewed") == 1)
 		{
-			cars[SingletonBehaviour<GameSettings>.instance.selectedCar].materialIdx = num;
-			cars[SingletonBehaviour<GameSettings>.instance.selectedCar].car.FindChild("Body").renderer.material = cars[SingletonBehaviour<GameSettings>.instance.selectedCar].materials[num];
+			cars[GameSettings.instance.selectedCar].materialIdx = num;
+			cars[GameSettings.instance.selectedCar].car.FindChild("Body").renderer.material = cars[GameSettings.instance.selectedCar].materials[num];
 			SavePaints();
 		}
 		else
 		{
 			// A locked paint is offered for a video ad; VideoAdsController keeps the paint index
 			// until the result is handled.
-			SingletonBehaviour<VideoAdsController>.instance.paintToUnlock = num;
-			SingletonBehaviour<VideoAdsController>.instance.ShowVideoAd();
+			VideoAdsController.instance.paintToUnlock = num;
+			VideoAdsController.instance.ShowVideoAd();
 		}
 	}
 
@@ -462,7 +462,7 @@ public class MenuController : SingletonBehaviour<MenuController>
 
 	public void RestorePurchases()
 	{
-		SingletonBehaviour<ShopController>.instance.RestorePurchases();
+		ShopController.instance.RestorePurchases();
 	}
 
 	public void WatchReplays()

@@ -9,7 +9,7 @@ public class ObstacleBehaviour : MonoBehaviour {
 	private bool exploaded;
 
 	void OnTriggerEnter (Collider other) {
-		if (!exploaded && other.CompareTag("Player")) { SingletonBehaviour<GameManager>.instance.PlayCrashCrate(); }
+		if (!exploaded && other.CompareTag("Player")) { GameManager.instance.PlayCrashCrate(); }
 		if (!exploaded) {
 			if (other.tag == "Player" || other.tag == "Mob" || other.tag == "Police") {
 				// Set before pushing the pieces, so later contacts never apply the explosion force

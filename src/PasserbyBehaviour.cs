@@ -41,7 +41,7 @@ public class PasserbyBehaviour : MonoBehaviour {
 			startPosition.x += 200;
 		}
 
-		GetComponentInChildren<Renderer>().material = SingletonBehaviour<PasserbyGenerator>.instance.fatGuyMaterials[Random.Range(0, SingletonBehaviour<PasserbyGenerator>.instance.fatGuyMaterials.Length)];
+		GetComponentInChildren<Renderer>().material = PasserbyGenerator.instance.fatGuyMaterials[Random.Range(0, PasserbyGenerator.instance.fatGuyMaterials.Length)];
 		audioS = GetComponent<AudioSource>();
 	}
 
@@ -73,7 +73,7 @@ public class PasserbyBehaviour : MonoBehaviour {
 
 	void LateUpdate () {
 		// Removed once it is more than 20 units behind the player.
-		if (transform.position.z < SingletonBehaviour<GameManager>.instance.playerTransform.position.z - 20f) {
+		if (transform.position.z < GameManager.instance.playerTransform.position.z - 20f) {
 			Destroy(gameObject);
 		}
 	}
@@ -83,7 +83,7 @@ public class PasserbyBehaviour : MonoBehaviour {
 		if (collision.gameObject.layer != LayerMask.NameToLayer("Ground") && !dead) {
 
 			if (collision.transform.CompareTag("Player")) {
-				SingletonBehaviour<InGameMenu>.instance.PasserbyHitInfo();
+				InGameMenu.instance.PasserbyHitInfo();
 			}
 
 			Die();
@@ -101,13 +101,13 @@ public class PasserbyBehaviour : MonoBehaviour {
 		Vector3 force = new Vector3(Random.Range(-25f, 25f), 50, 150);
 		// The impulse scales with the player car's speed. At speed 20 it is (±25, 50, 150); at
 		// speed 40 it doubles.
-		force *= SingletonBehaviour<GameManager>.instance.playerCarBehaviour.speed / 20f;
+		force *= GameManager.instance.playerCarBehaviour.speed / 20f;
 		rigidbody.AddForce(force, ForceMode.Impulse);
 
 		// AudioS SFX
-		if (SingletonBehaviour<GameSettings>.instance != null && 
-			SingletonBehaviour<GameSettings>.instance.muteSFX == false) {
-			audioS.clip = SingletonBehaviour<AudioSingleton>.instance.sfx_Scream_Array[Random.Range(0, SingletonBehaviour<AudioSingleton>.instance.sfx_Scream_Array.Length)];
+		if (GameSettings.instance != null && 
+			GameSettings.instance.muteSFX == false) {
+			audioS.clip = AudioSingleton.instance.sfx_Scream_Array[Random.Range(0, AudioSingleton.instance.sfx_Scream_Array.Length)];
 			audioS.Play();
 		}
 		

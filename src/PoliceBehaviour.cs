@@ -43,11 +43,11 @@ public class PoliceBehaviour : MonoBehaviour {
 	private bool forcedTurn;
 
 	private Transform player {
-		get { return SingletonBehaviour<GameManager>.instance.playerTransform; }
+		get { return GameManager.instance.playerTransform; }
 	}
 
 	private CarBehaviour playerBehaviour {
-		get { return SingletonBehaviour<GameManager>.instance.playerCarBehaviour; }
+		get { return GameManager.instance.playerCarBehaviour; }
 	}
 
 	void Awake () {
@@ -113,7 +113,7 @@ public class PoliceBehaviour : MonoBehaviour {
 	}
 
 	void LateUpdate () {
-		if (speedRefernce == null) { speedRefernce = SingletonBehaviour<GameManager>.instance.playerTransform; }
+		if (speedRefernce == null) { speedRefernce = GameManager.instance.playerTransform; }
 
 		CalculateSpeedReference();
 
@@ -251,9 +251,9 @@ public class PoliceBehaviour : MonoBehaviour {
 		// is capped at 12.5.
 		rigidbodyPosition.x = Mathf.SmoothDamp(_rigidbody.position.x, StraightEndlessGenerator.TrackX(currentTrack), 
 			ref currentStrafeVelocity, 1/strafeSpeed, 12.5f, Time.fixedDeltaTime);
-		rigidbodyPosition.z = _rigidbody.position.z + SingletonBehaviour<GameManager>.instance.speed * speedMultipler * SingletonBehaviour<GameManager>.instance.speedMultiplier * Time.fixedDeltaTime;
+		rigidbodyPosition.z = _rigidbody.position.z + GameManager.instance.speed * speedMultipler * GameManager.instance.speedMultiplier * Time.fixedDeltaTime;
 
-		speed = SingletonBehaviour<GameManager>.instance.speed * speedMultipler * SingletonBehaviour<GameManager>.instance.speedMultiplier;
+		speed = GameManager.instance.speed * speedMultipler * GameManager.instance.speedMultiplier;
 
 		// Reduced to the sign of lateral acceleration with a 0.1 dead band. The roll angle uses
 		// it.
@@ -323,7 +323,7 @@ public class PoliceBehaviour : MonoBehaviour {
 		rigidbody.useGravity = true;
 		transform.position = new Vector3(transform.position.x, -0.2f, transform.position.z);
 
-		SingletonBehaviour<PoliceManager>.instance.activePolice.Remove(gameObject);
+		PoliceManager.instance.activePolice.Remove(gameObject);
 		StartCoroutine(DelayedDeath());
 	}
 

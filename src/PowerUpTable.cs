@@ -33,7 +33,7 @@ public class PowerUpTable : SingletonBehaviour<PowerUpTable>
 
 	private float bustedDelay;
 
-	private CarBehaviour player => SingletonBehaviour<GameManager>.instance.playerCarBehaviour;
+	private CarBehaviour player => GameManager.instance.playerCarBehaviour;
 
 	private void Awake()
 	{
@@ -88,7 +88,7 @@ public class PowerUpTable : SingletonBehaviour<PowerUpTable>
 			magnet.SetActive(value: false);
 			visableUps--;
 		}
-		if (SingletonBehaviour<GameManager>.instance.multiLeft > 0f)
+		if (GameManager.instance.multiLeft > 0f)
 		{
 			if (!multi.activeInHierarchy)
 			{
@@ -100,7 +100,7 @@ public class PowerUpTable : SingletonBehaviour<PowerUpTable>
 			// Multiplier may drop up to two slots: with three visible it eases toward baseY - 120.
 			tmpPos.y = Mathf.Lerp(multi.transform.localPosition.y, baseY - (float)(60 * Mathf.Clamp(visableUps - 1, 0, 2)), Time.deltaTime * 4f);
 			multi.transform.localPosition = tmpPos;
-			multiAmount.fillAmount = SingletonBehaviour<GameManager>.instance.multiLeft;
+			multiAmount.fillAmount = GameManager.instance.multiLeft;
 		}
 		else if (multi.activeInHierarchy)
 		{
