@@ -41,8 +41,8 @@ public class CurvatureManager : MonoBehaviour {
 
 	void Start () {
 		// Get all materials with this custom shader
-		Material[] materialge = (Material[]) Resources.FindObjectsOfTypeAll(typeof(Material));
-		foreach (Material material in materialge){
+		Material[] allMaterials = (Material[]) Resources.FindObjectsOfTypeAll(typeof(Material));
+		foreach (Material material in allMaterials){
 			if (material.shader.name == "Custom/Curved lightmapped" ||
 				material.shader.name == "QuantumTheory/CubeMapBendSpecLMCut" ||
 				material.shader.name == "Custom/CubeMapBendSpecLMCut-opt" ||

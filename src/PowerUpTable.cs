@@ -46,10 +46,10 @@ public class PowerUpTable : SingletonBehaviour<PowerUpTable>
 
 	private void Start()
 	{
-		magnet.SetActive(value: false);
-		nitro.SetActive(value: false);
-		multi.SetActive(value: false);
-		busted.SetActive(value: false);
+		magnet.SetActive(false);
+		nitro.SetActive(false);
+		multi.SetActive(false);
+		busted.SetActive(false);
 	}
 
 	private void LateUpdate()
@@ -58,60 +58,60 @@ public class PowerUpTable : SingletonBehaviour<PowerUpTable>
 		{
 			if (!nitro.activeInHierarchy)
 			{
-				nitro.SetActive(value: true);
+				nitro.SetActive(true);
 				visableUps++;
 			}
 			nitroAmount.fillAmount = player.nitroLeft;
 		}
 		else if (nitro.activeInHierarchy)
 		{
-			nitro.SetActive(value: false);
+			nitro.SetActive(false);
 			visableUps--;
 		}
 		if (player.magnetLeft > 0f)
 		{
 			if (!magnet.activeInHierarchy)
 			{
-				magnet.SetActive(value: true);
+				magnet.SetActive(true);
 				visableUps++;
 				magnet.transform.localPosition = new Vector3(magnet.transform.localPosition.x, baseY, magnet.transform.localPosition.z);
 			}
 			tmpPos = magnet.transform.localPosition;
 			// Magnet slides 60 units below the top slot when at least one other icon is visible,
 			// never lower; e.g. two visible gives baseY - 60.
-			tmpPos.y = Mathf.Lerp(magnet.transform.localPosition.y, baseY - (float)(60 * Mathf.Clamp(visableUps - 1, 0, 1)), Time.deltaTime * 4f);
+			tmpPos.y = Mathf.Lerp(magnet.transform.localPosition.y, baseY - 60 * Mathf.Clamp(visableUps - 1, 0, 1), Time.deltaTime * 4f);
 			magnet.transform.localPosition = tmpPos;
 			magnetAmount.fillAmount = player.magnetLeft;
 		}
 		else if (magnet.activeInHierarchy)
 		{
-			magnet.SetActive(value: false);
+			magnet.SetActive(false);
 			visableUps--;
 		}
 		if (GameManager.instance.multiLeft > 0f)
 		{
 			if (!multi.activeInHierarchy)
 			{
-				multi.SetActive(value: true);
+				multi.SetActive(true);
 				multi.transform.localPosition = new Vector3(multi.transform.localPosition.x, baseY, multi.transform.localPosition.z);
 				visableUps++;
 			}
 			tmpPos = multi.transform.localPosition;
 			// Multiplier may drop up to two slots: with three visible it eases toward baseY - 120.
-			tmpPos.y = Mathf.Lerp(multi.transform.localPosition.y, baseY - (float)(60 * Mathf.Clamp(visableUps - 1, 0, 2)), Time.deltaTime * 4f);
+			tmpPos.y = Mathf.Lerp(multi.transform.localPosition.y, baseY - 60 * Mathf.Clamp(visableUps - 1, 0, 2), Time.deltaTime * 4f);
 			multi.transform.localPosition = tmpPos;
 			multiAmount.fillAmount = GameManager.instance.multiLeft;
 		}
 		else if (multi.activeInHierarchy)
 		{
-			multi.SetActive(value: false);
+			multi.SetActive(false);
 			visableUps--;
 		}
 		if (player.bustedProgress > 0f)
 		{
 			if (!busted.activeInHierarchy)
 			{
-				busted.SetActive(value: true);
+				busted.SetActive(true);
 			}
 			bustedAmount.fillAmount = player.bustedProgress;
 			bustedDelay = 0f;
@@ -125,7 +125,7 @@ public class PowerUpTable : SingletonBehaviour<PowerUpTable>
 			bustedDelay -= Time.deltaTime;
 			if (bustedDelay <= 0f)
 			{
-				busted.SetActive(value: false);
+				busted.SetActive(false);
 				bustedDelay = 0f;
 			}
 		}
