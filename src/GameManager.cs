@@ -109,7 +109,7 @@ public class GameManager : SingletonBehaviour<GameManager>
 	/// <summary>
 	/// Remaining multiplier time as a fraction of its maximum, 0 when expired.
 	/// </summary>
-	public float multiLeft => (!(multiTime > 0f)) ? 0f : (multiTime / maxMultiTime);
+	public float multiLeft => multiTime > 0f ? multiTime / maxMultiTime : 0f;
 
 	private void Awake()
 	{
@@ -172,16 +172,16 @@ public class GameManager : SingletonBehaviour<GameManager>
 			carIndex = 0;
 		}
 		// Player is spawned at 4950 units behind the origin.
-		GameObject gameObject = Object.Instantiate(carPrefabs[carIndex], Vector3.back * 4950f, Quaternion.identity) as GameObject;
-		gameObject.name = "player";
-		playerCarBehaviour = gameObject.GetComponent<CarBehaviour>();
-		playerTransform = gameObject.transform;
+		GameObject car = Instantiate(carPrefabs[carIndex], Vector3.back * 4950f, Quaternion.identity) as GameObject;
+		car.name = "player";
+		playerCarBehaviour = car.GetComponent<CarBehaviour>();
+		playerTransform = car.transform;
 		gameTime = 0f;
 		if (GameSettings.instance != null)
 		{
-			gameObject.transform.FindChild("Body").renderer.material = GameSettings.instance.materials[GameSettings.instance.selectedMaterial];
+			car.transform.FindChild("Body").renderer.material = GameSettings.instance.materials[GameSettings.instance.selectedMaterial];
 		}
-		StraightEndlessCamera.instance.target = gameObject.rigidbody;
+		StraightEndlessCamera.instance.target = car.rigidbody;
 		// Each later car index adds one to base speed; e.g. car 2 in normal mode starts at 27.
 		speed += carIndex;
 		blinking = false;
@@ -269,11 +269,11 @@ public class GameManager : SingletonBehaviour<GameManager>
 		}
 		if (playerCarBehaviour.nitroLeft > 0f)
 		{
-			nitroParticles.SetActive(value: true);
+			nitroParticles.SetActive(true);
 		}
 		else
 		{
-			nitroParticles.SetActive(value: false);
+			nitroParticles.SetActive(false);
 		}
 		// Blinking toggles renderers every 0.22 s; after six toggles all renderers are turned back
 		// on and blinking ends.
@@ -283,7 +283,7 @@ public class GameManager : SingletonBehaviour<GameManager>
 			if (blinkCount > 6)
 			{
 				blinking = false;
-				BlinkBlink(setTrue: true);
+				BlinkBlink(true);
 			}
 			else
 			{
@@ -302,13 +302,12 @@ public class GameManager : SingletonBehaviour<GameManager>
 	public void RespawnWithProtection()
 	{
 		Vector3 position = playerTransform.position;
-		Object.Destroy(playerTransform.gameObject);
+		Destroy(playerTransform.gameObject);
 		// Removes everything on layer 11 within 40 units of the crash before respawning.
 		colliders = Physics.OverlapSphere(position, 40f, 2048);
-		Collider[] array = colliders;
-		foreach (Collider collider in array)
+		foreach (Collider collider in colliders)
 		{
-			Object.Destroy(collider.gameObject);
+			Destroy(collider.gameObject);
 		}
 		// Re-runs Awake to spawn a new car and reapply mode settings, so base speed is reset and
 		// the car-index bonus added again.
@@ -329,8 +328,7 @@ public class GameManager : SingletonBehaviour<GameManager>
 
 	public void BlinkBlink(bool setTrue = false)
 	{
-		MeshRenderer[] array = bunchOfChildren;
-		foreach (MeshRenderer meshRenderer in array)
+		foreach (MeshRenderer meshRenderer in bunchOfChildren)
 		{
 			if (!setTrue)
 			{
