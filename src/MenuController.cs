@@ -67,33 +67,33 @@ public class MenuController : SingletonBehaviour<MenuController>
 		{
 			unlockedPaints[i] = PlayerPrefsX.GetIntArray("UnlockedPaintsCar" + i, 0, 8);
 		}
-		for (int j = 0; j < unlockedPaints.Length; j++)
+		for (int i = 0; i < unlockedPaints.Length; i++)
 		{
 			// The first three paints of every car are always unlocked, whatever was saved.
-			for (int k = 0; k < 3; k++)
+			for (int j = 0; j < 3; j++)
 			{
-				unlockedPaints[j][k] = 1;
+				unlockedPaints[i][j] = 1;
 			}
 		}
-		bool flag = false;
-		for (int l = 0; l < cars.Length; l++)
+		bool paintChosen = false;
+		for (int i = 0; i < cars.Length; i++)
 		{
 			// A car with no saved paint gets one of the three free paints at random, and the
 			// choice is saved once after the loop so it stays fixed across launches.
-			if (carPaints[l] == -1)
+			if (carPaints[i] == -1)
 			{
-				int num = UnityEngine.Random.Range(0, 3);
-				cars[l].car.FindChild("Body").renderer.material = cars[l].materials[num];
-				cars[l].materialIdx = num;
-				flag = true;
+				int paintIdx = UnityEngine.Random.Range(0, 3);
+				cars[i].car.FindChild("Body").renderer.material = cars[i].materials[paintIdx];
+				cars[i].materialIdx = paintIdx;
+				paintChosen = true;
 			}
 			else
 			{
-				cars[l].car.FindChild("Body").renderer.material = cars[l].materials[carPaints[l]];
-				cars[l].materialIdx = carPaints[l];
+				cars[i].car.FindChild("Body").renderer.material = cars[i].materials[carPaints[i]];
+				cars[i].materialIdx = carPaints[i];
 			}
 		}
-		if (flag)
+		if (paintChosen)
 		{
 			SavePaints();
 		}
@@ -103,27 +103,27 @@ public class MenuController : SingletonBehaviour<MenuController>
 		}
 		// Lock sprites are sorted by their parent's name so index i lines up with paintsMenu index
 		// i and with the paint index stored per car.
-		paintLocksSprites.Sort((UISprite x, UISprite y) => string.Compare(x.transform.parent.name, y.transform.parent.name));
-		for (int m = 0; m < cars.Length; m++)
+		paintLocksSprites.Sort((x, y) => string.Compare(x.transform.parent.name, y.transform.parent.name));
+		for (int i = 0; i < cars.Length; i++)
 		{
-			cars[m].isLocked = GameSettings.instance.carsLocked[m];
+			cars[i].isLocked = GameSettings.instance.carsLocked[i];
 		}
 		// The first car is always playable, regardless of the saved lock state.
 		cars[0].isLocked = false;
-		foreach (Transform paint2 in paints)
+		foreach (Transform paint in paints)
 		{
-			paintsMenu.Add(paint2);
+			paintsMenu.Add(paint);
 		}
 		// Sorted by name, the same key as paintLocksSprites, so a clicked paint's list index is
 		// its material index.
-		paintsMenu.Sort((Transform x, Transform y) => string.Compare(x.gameObject.name, y.gameObject.name));
+		paintsMenu.Sort((x, y) => string.Compare(x.gameObject.name, y.gameObject.name));
 		DisableAllPanels();
 	}
 
 	private void Start()
 	{
 		GoogleAnalytics.Client.SendScreenHit("Main");
-		panelIntro.SetActive(value: true);
+		panelIntro.SetActive(true);
 		cashLabel.text = GameSettings.instance.cash.ToString();
 		currentPanel = panelIntro;
 		HideLock();
@@ -133,13 +133,13 @@ public class MenuController : SingletonBehaviour<MenuController>
 
 	private void DisableAllPanels()
 	{
-		panelIntro.SetActive(value: false);
-		panelCars.SetActive(value: false);
-		panelShop.SetActive(value: false);
-		panelOptions.SetActive(value: false);
-		panelModes.SetActive(value: false);
-		panelAdNotAvailable.SetActive(value: false);
-		panelBuyCar.SetActive(value: false);
+		panelIntro.SetActive(false);
+		panelCars.SetActive(false);
+		panelShop.SetActive(false);
+		panelOptions.SetActive(false);
+		panelModes.SetActive(false);
+		panelAdNotAvailable.SetActive(false);
+		panelBuyCar.SetActive(false);
 	}
 
 	public void Play()
@@ -154,27 +154,27 @@ public class MenuController : SingletonBehaviour<MenuController>
 	/// </summary>
 	private IEnumerator OnPlay()
 	{
-		CameraFade.StartAlphaFade(Color.white, inout: false, 0.5f, 0f);
-		panelIntro.SetActive(value: false);
+		CameraFade.StartAlphaFade(Color.white, false, 0.5f, 0f);
+		panelIntro.SetActive(false);
 		yield return new WaitForSeconds(0.3f);
 		// Multiplayer skips mode selection and is always played in normal mode.
 		if (multiplayerGame)
 		{
 			GameSettings.instance.selectedMode = GameSettings.GameModes.normal;
 			buttonPlayLabel.text = "Start Tournament";
-			panelCars.SetActive(value: true);
+			panelCars.SetActive(true);
 		}
 		else
 		{
 			buttonPlayLabel.text = "PLAY";
-			panelModes.SetActive(value: true);
+			panelModes.SetActive(true);
 		}
 		// currentPanel is the panel on screen, which shop and options hide and show again.
 		currentPanel = multiplayerGame ? panelCars : panelModes;
 		menuCamera.intro = false;
 		menuCamera.SaveIntroPosition();
 		menuCamera.SetRelativePosition(GameSettings.instance.selectedCar, instantly: true);
-		CameraFade.StartAlphaFade(Color.white, inout: true, 0.5f, 0f);
+		CameraFade.StartAlphaFade(Color.white, true, 0.5f, 0f);
 	}
 
 	public void SelectMultiplayer()
@@ -199,20 +199,20 @@ public class MenuController : SingletonBehaviour<MenuController>
 
 	private IEnumerator OnIntro()
 	{
-		CameraFade.StartAlphaFade(Color.white, inout: false, 0.5f, 0f);
-		panelCars.SetActive(value: false);
+		CameraFade.StartAlphaFade(Color.white, false, 0.5f, 0f);
+		panelCars.SetActive(false);
 		yield return new WaitForSeconds(0.3f);
-		panelIntro.SetActive(value: true);
+		panelIntro.SetActive(true);
 		currentPanel = panelIntro;
 		menuCamera.SwitchToIntro();
-		CameraFade.StartAlphaFade(Color.white, inout: true, 0.5f, 0f);
+		CameraFade.StartAlphaFade(Color.white, true, 0.5f, 0f);
 	}
 
 	public void ChooseCars()
 	{
 		GoogleAnalytics.Client.SendScreenHit("CarSelect");
-		panelModes.SetActive(value: false);
-		panelCars.SetActive(value: true);
+		panelModes.SetActive(false);
+		panelCars.SetActive(true);
 		currentPanel = panelCars;
 	}
 
@@ -225,50 +225,50 @@ public class MenuController : SingletonBehaviour<MenuController>
 
 	public void VideoNotAvailable()
 	{
-		panelBuyCar.SetActive(value: false);
-		panelCars.SetActive(value: false);
-		panelAdNotAvailable.SetActive(value: true);
+		panelBuyCar.SetActive(false);
+		panelCars.SetActive(false);
+		panelAdNotAvailable.SetActive(true);
 	}
 
 	public void CloseVideoNotAvailable()
 	{
-		panelAdNotAvailable.SetActive(value: false);
+		panelAdNotAvailable.SetActive(false);
 		// paintToUnlock is -1 when the video was for a car, so the buy-car panel is restored;
 		// otherwise the paint request is cleared and car selection returns.
 		if (VideoAdsController.instance.paintToUnlock == -1)
 		{
-			panelBuyCar.SetActive(value: true);
+			panelBuyCar.SetActive(true);
 			return;
 		}
-		panelCars.SetActive(value: true);
+		panelCars.SetActive(true);
 		VideoAdsController.instance.paintToUnlock = -1;
 	}
 
 	public void ShowLock()
 	{
-		lockCar.SetActive(value: true);
-		buttonPlayLabel.transform.parent.gameObject.SetActive(value: false);
+		lockCar.SetActive(true);
+		buttonPlayLabel.transform.parent.gameObject.SetActive(false);
 	}
 
 	public void HideLock()
 	{
-		lockCar.SetActive(value: false);
-		buttonPlayLabel.transform.parent.gameObject.SetActive(value: true);
+		lockCar.SetActive(false);
+		buttonPlayLabel.transform.parent.gameObject.SetActive(true);
 	}
 
 	public void OpenBuyCar()
 	{
-		panelCars.SetActive(value: false);
+		panelCars.SetActive(false);
 		carCostLabel.text = "Buy for " + cars[GameSettings.instance.selectedCar].cost;
-		carCostLabel.color = ((GameSettings.instance.cash < cars[GameSettings.instance.selectedCar].cost) ? Color.gray : Color.white);
+		carCostLabel.color = GameSettings.instance.cash < cars[GameSettings.instance.selectedCar].cost ? Color.gray : Color.white;
 		carBuyNameLabel.text = cars[GameSettings.instance.selectedCar].name;
 		carBuyMultiplierLabel.text = "Multiplier x" + cars[GameSettings.instance.selectedCar].multiplier;
-		panelBuyCar.SetActive(value: true);
+		panelBuyCar.SetActive(true);
 	}
 
 	public void CloseBuyCar()
 	{
-		panelBuyCar.SetActive(value: false);
+		panelBuyCar.SetActive(false);
 		if (cars[GameSettings.instance.selectedCar].isLocked)
 		{
 			ShowLock();
@@ -277,7 +277,7 @@ public class MenuController : SingletonBehaviour<MenuController>
 		{
 			HideLock();
 		}
-		panelCars.SetActive(value: true);
+		panelCars.SetActive(true);
 	}
 
 	public void UnlockCarCash()
@@ -322,27 +322,27 @@ public class MenuController : SingletonBehaviour<MenuController>
 	public void OpenShop()
 	{
 		GoogleAnalytics.Client.SendEventHit("Buttons", "Store", string.Empty, -1);
-		currentPanel.SetActive(value: false);
-		panelShop.SetActive(value: true);
+		currentPanel.SetActive(false);
+		panelShop.SetActive(true);
 	}
 
 	public void BackFromShop()
 	{
-		panelShop.SetActive(value: false);
-		currentPanel.SetActive(value: true);
+		panelShop.SetActive(false);
+		currentPanel.SetActive(true);
 	}
 
 	public void EnterOptions()
 	{
 		GoogleAnalytics.Client.SendEventHit("Buttons", "Settings", string.Empty, -1);
-		currentPanel.SetActive(value: false);
-		panelOptions.SetActive(value: true);
+		currentPanel.SetActive(false);
+		panelOptions.SetActive(true);
 	}
 
 	public void LeaveOptions()
 	{
-		currentPanel.SetActive(value: true);
-		panelOptions.SetActive(value: false);
+		currentPanel.SetActive(true);
+		panelOptions.SetActive(false);
 	}
 
 	private void SavePaints()
@@ -417,27 +417,26 @@ public class MenuController : SingletonBehaviour<MenuController>
 	private void DoChangeColor()
 	{
 		GoogleAnalytics.Client.SendEventHit("Buttons", "ColorButton", string.Empty, -1);
-		GameObject gameObject = UICamera.selectedObject;
-		int num = paintsMenu.IndexOf(gameObject.transform);
-		if (unlockedPaints[GameSettings.instance.selectedCar][num] == 1 || PlayerPrefs.GetInt("Reviewed") == 1)
+		int paintIdx = paintsMenu.IndexOf(UICamera.selectedObject.transform);
+		if (unlockedPaints[GameSettings.instance.selectedCar][paintIdx] == 1 || PlayerPrefs.GetInt("Reviewed") == 1)
 		{
-			cars[GameSettings.instance.selectedCar].materialIdx = num;
-			cars[GameSettings.instance.selectedCar].car.FindChild("Body").renderer.material = cars[GameSettings.instance.selectedCar].materials[num];
+			cars[GameSettings.instance.selectedCar].materialIdx = paintIdx;
+			cars[GameSettings.instance.selectedCar].car.FindChild("Body").renderer.material = cars[GameSettings.instance.selectedCar].materials[paintIdx];
 			SavePaints();
 		}
 		else
 		{
 			// A locked paint is offered for a video ad; VideoAdsController keeps the paint index
 			// until the result is handled.
-			VideoAdsController.instance.paintToUnlock = num;
+			VideoAdsController.instance.paintToUnlock = paintIdx;
 			VideoAdsController.instance.ShowVideoAd();
 		}
 	}
 
 	public void EnterModes()
 	{
-		panelCars.SetActive(value: false);
-		panelModes.SetActive(value: true);
+		panelCars.SetActive(false);
+		panelModes.SetActive(true);
 		currentPanel = panelModes;
 	}
 
@@ -445,7 +444,7 @@ public class MenuController : SingletonBehaviour<MenuController>
 	{
 		GoogleAnalytics.Client.SendEventHit("Buttons", "Leave Modes", string.Empty, -1);
 		GoogleAnalytics.Client.SendScreenHit("Main");
-		panelModes.SetActive(value: false);
+		panelModes.SetActive(false);
 		Intro();
 	}
 
@@ -457,7 +456,7 @@ public class MenuController : SingletonBehaviour<MenuController>
 
 	public void CloseMoreGames()
 	{
-		panelMoreGames.SetActive(value: false);
+		panelMoreGames.SetActive(false);
 	}
 
 	public void RestorePurchases()
