@@ -106,8 +106,8 @@ public class BlueprintGenerator : SingletonBehaviour<BlueprintGenerator>
     public List<listOfObjects> BlueprintList = new List<listOfObjects>();
     private void Awake()
     {
-        tracksX = new float[4];
-        for (int i = 0; i < 4; i++)
+        tracksX = new float[StraightEndlessGenerator.numberOfTracks];
+        for (int i = 0; i < StraightEndlessGenerator.numberOfTracks; i++)
         {
             tracksX[i] = StraightEndlessGenerator.TrackX(i);
         }
