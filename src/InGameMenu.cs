@@ -343,12 +343,8 @@ public class InGameMenu : SingletonBehaviour<InGameMenu> {
         if (NextpeerController.instance.nextpeerGame)
         {
             NextpeerController.instance.PlayerExitsTournament((uint)totalScore);
-            Application.LoadLevel(1);
         }
-        else
-        {
-            Application.LoadLevel(1);
-        }
+        Application.LoadLevel(1);
 	}
 
 	public void Restart(){
